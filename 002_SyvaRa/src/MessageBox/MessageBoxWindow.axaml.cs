@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Platform;
+using Eremex.AvaloniaUI.Controls.Common;
+using SyvaRa.Events;
+
+namespace SyvaRa.MessageBox;
+
+ public partial class MessageBoxWindow : MxWindow {
+  /// <summary>
+  /// Error dialog with a single Ok button. The confirm result is discarded.
+  /// </summary>
+  public static async Task ShowError(string errorText) {
+   await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Message,
+    TypeImage        = TypeImageMessageBox.Error,
+    Message          = errorText,
+    TypeButtons      = TypeButtonsMessageBox.Ok
+   });
+  }
+
+  public static async Task<bool> ShowInfo(string infoText, TypeButtonsMessageBox typeButtons = TypeButtonsMessageBox.OkCancel) {
+   return await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Message,
+    TypeImage        = TypeImageMessageBox.Info,
+    Message          = infoText,
+    TypeButtons      = typeButtons
+   });
+  }
+
+  /// <summary>
+  /// Returns true only when Yes is pressed. No, or closing the window, gives false.
+  /// </summary>
+  public static async Task<bool> ShowQuestion(string questionText, string title = "") {
+   return await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Message,
+    TypeImage        = TypeImageMessageBox.Question,
+    Message          = questionText,
+    Title            = title,
+    TypeButtons      = TypeButtonsMessageBox.YesNo
+   });
+  }
+
+  public static async Task ShowEditInfo(MessageEditViewModel viewModel, string title,
+    List<ButtonMessageBoxViewModel>     buttonsMessageBox
+  ) {
+   var panel = new MessageEditView { DataContext = viewModel };
+
+   //задаем отступы по умолчанию
+   if (panel.Margin.Left == 0 && panel.Margin.Top == 0 && panel.Margin.Right == 0 && panel.Margin.Bottom == 0) {
+    // Applied only when all four sides are zero, so a margin set by the caller is kept.
+    panel.Margin = new Thickness(20, 16, 20, 10);
+   }
+
+   await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Panel,
+    Panel            = panel,
+    Title            = title,
+    TypeButtons      = TypeButtonsMessageBox.Custom,
+    Buttons          = buttonsMessageBox,
+    CanResize        = false
+   });
+
+   // Detach the panel from the dialog's content host so the same control can be given another
+   // parent later. Avalonia allows only one parent per control.
+   if (panel.Parent is ContentControl parent) {
+    parent.Content = null;
+   }
+  }
+
+  public static async Task ShowPanel(Control panel, string title, List<ButtonMessageBoxViewModel> buttonsMessageBox, double? width = null, double? height = null, bool canReSize = true) {
+   //задаем отступы по умолчанию
+   if (panel.Margin.Left == 0 && panel.Margin.Top == 0 && panel.Margin.Right == 0 && panel.Margin.Bottom == 0) {
+    panel.Margin = new Thickness(20, 16, 20, 10);
+   }
+
+   await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Panel,
+    Panel            = panel,
+    Title            = title,
+    TypeButtons      = TypeButtonsMessageBox.Custom,
+    Buttons          = buttonsMessageBox,
+    PanelWidth       = width,
+    PanelHeight      = height,
+    CanResize        = false
+   });
+
+   if (panel.Parent is ContentControl parent) {
+    parent.Content = null;
+   }
+  }
+  
+  public static async Task<bool> ShowPanel(Control panel, string title, TypeButtonsMessageBox typeButtonsMessageBox = TypeButtonsMessageBox.Ok, double? width = null, double? height = null, bool canReSize = true) {
+   //задаем отступы по умолчанию
+   if (panel.Margin.Left == 0 && panel.Margin.Top == 0 && panel.Margin.Right == 0 && panel.Margin.Bottom == 0) {
+    panel.Margin = new Thickness(20, 16, 20, 10);
+   }
+   var result = await Show(new MessageBoxSettings {
+    TypeDialogWindow = TypeMessageBox.Panel,
+    Panel            = panel,
+    Title            = title,
+    TypeButtons      = typeButtonsMessageBox,
+    PanelWidth       = width,
+    PanelHeight      = height,
+    CanResize        = canReSize
+   });
+
+   // Same detach as above, done before the result is returned.
+   if (panel.Parent is ContentControl parent) {
+    parent.Content = null;
+   }
+
+   return result;
+  }
+
+  public static async Task<bool> Show(MessageBoxSettings dialogWindowSettings) {
+   // Resizing and size-to-content apply only when neither width nor height is given. For example,
+   // width 500 with no height gives Manual sizing and no resizing. Result starts as Cancel, so
+   // closing without pressing a button returns false.
+   var viewModel = new MessageBoxViewModel {
+    TypeDialogWindow    = dialogWindowSettings.TypeDialogWindow,
+    TitleBox            = dialogWindowSettings.Title,
+    Message             = dialogWindowSettings.Message,
+    HeightBox           = dialogWindowSettings.PanelHeight,
+    WidthBox            = dialogWindowSettings.PanelWidth,
+    CanResizeBox        = dialogWindowSettings.PanelWidth == null && dialogWindowSettings.PanelHeight == null && dialogWindowSettings.CanResize,
+    Image               = dialogWindowSettings.TypeImage,
+    Panel               = dialogWindowSettings.Panel, 
+    Result              = TypeButtonMessageBox.Cancel,
+    SizeToContentBox    = dialogWindowSettings.PanelWidth == null && dialogWindowSettings.PanelHeight == null ? SizeToContent.WidthAndHeight : SizeToContent.Manual,
+    AddFooterStackPanel = dialogWindowSettings.ContentFooter is not null
+   };
+   // Custom with null Buttons matches no case and leaves viewModel.Buttons untouched, along with
+   // DefaultFocus.
+   switch (dialogWindowSettings.TypeButtons) {
+    case TypeButtonsMessageBox.Ok: {
+     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Ok)];
+     viewModel.DefaultFocus = TypeButtonMessageBox.Ok;
+     break;
+    }
+    case TypeButtonsMessageBox.OkCancel: {
+     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Ok), new ButtonMessageBoxViewModel(TypeButtonMessageBox.Cancel)];
+     viewModel.DefaultFocus = TypeButtonMessageBox.Ok;
+     break;
+    }
+    case TypeButtonsMessageBox.YesNo: {
+     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Yes), new ButtonMessageBoxViewModel(TypeButtonMessageBox.No)];
+     viewModel.DefaultFocus = TypeButtonMessageBox.Yes;
+     break;
+    }
+    case TypeButtonsMessageBox.YesNoCancel: {
+     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Yes), new ButtonMessageBoxViewModel(TypeButtonMessageBox.No), new ButtonMessageBoxViewModel(TypeButtonMessageBox.Cancel)];
+     viewModel.DefaultFocus = TypeButtonMessageBox.Yes;
+     break;
+    }
+    case TypeButtonsMessageBox.Custom when dialogWindowSettings.Buttons is not null: {
+     viewModel.Buttons = dialogWindowSettings.Buttons;
+     break;
+    }
+   }
+
+   // For standard button sets, caller buttons are appended after the standard ones.
+   if (dialogWindowSettings.TypeButtons != TypeButtonsMessageBox.Custom && dialogWindowSettings.Buttons is not null) {
+    viewModel.Buttons!.AddRange(dialogWindowSettings.Buttons);
+   }
+
+   // Initializer values are set after the constructor runs, so they replace its NoChrome and
+   // non-resizable defaults.
+   var messageBoxWindow = new MessageBoxWindow {
+    DataContext              = viewModel,
+    CanResize                = viewModel.CanResizeBox,
+    WindowStartupLocation    = WindowStartupLocation.CenterOwner,
+    Title                    = viewModel.TitleBox,
+    ExtendClientAreaChromeHints = ExtendClientAreaChromeHints.Default,
+    SizeToContent            = viewModel.SizeToContentBox,
+   };
+
+   await messageBoxWindow.ShowTaskMainWindow();
+   
+   // Ok, Switch and Yes count as confirmation. Cancel, No and any other result give false.
+   return viewModel.Result == TypeButtonMessageBox.Ok || viewModel.Result == TypeButtonMessageBox.Switch || viewModel.Result == TypeButtonMessageBox.Yes;
+  }
+
+  /// <summary>
+  /// Defaults for a window built directly. Show replaces the chrome hints, resizing and startup
+  /// location.
+  /// </summary>
+  public MessageBoxWindow() {
+   InitializeComponent();
+   WindowStartupLocation       = WindowStartupLocation.CenterOwner;
+   ExtendClientAreaChromeHints = ExtendClientAreaChromeHints.NoChrome;
+   CanResize                   = false;
+  }
+ }

@@ -1,0 +1,382 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Threading.Tasks;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls.Primitives;
+using Avalonia.Media;
+using Avalonia.Media.Imaging;
+using Avalonia.Platform.Storage;
+using Eremex.AvaloniaUI.Controls.Docking;
+using NPOI.XSSF.UserModel;
+using SyvaRa.Extensions;
+using SkiaSharp;
+
+namespace SyvaRa;
+
+public static class SaveTools
+{
+    /// <summary>
+    /// FileMode.Create truncates any existing file before SaveLayout writes, so a failure partway
+    /// leaves a short or empty file.
+    /// </summary>
+    public static void SaveDock(DockManager dockManager, string path)
+    {
+        using var fs = new FileStream(path, FileMode.Create, FileAccess.Write);
+        dockManager.SaveLayout(fs);
+    }
+
+    /// <summary>
+    /// A missing or zero-length file leaves the current layout untouched. Any other content goes
+    /// straight to RestoreLayout.
+    /// </summary>
+    public static void LoadDock(DockManager dockManager, string path)
+    {
+        if (!File.Exists(path))
+        {
+            return;
+        }
+
+        using var fs = File.OpenRead(path);
+        if (fs.Length == 0)
+        {
+            return;
+        }
+
+        dockManager.RestoreLayout(fs);
+    }
+
+    /// <summary>
+    /// Asks for a target and writes either an image of the control or the table as an xlsx sheet,
+    /// chosen by extension. It returns without writing when there is no main window or the picker
+    /// is cancelled.
+    /// </summary>
+    public static async Task SaveChart(Control control, DataTable dataTable,
+        int quality = 500)
+    {
+        // Only the classic desktop lifetime has a main window. Under any other lifetime this is
+        // null and the method returns.
+        var mainWindow = Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop
+            ? desktop.MainWindow
+            : null;
+        TopLevel? topLevel = null;
+        if (mainWindow is not null)
+        {
+            topLevel = TopLevel.GetTopLevel(mainWindow);
+        }
+
+        if (topLevel is null)
+        {
+            return;
+        }
+
+        var file = await topLevel.StorageProvider.SaveFilePickerAsync(
+            new FilePickerSaveOptions
+            {
+                Title = "Сохранить",
+                FileTypeChoices = new[]
+                {
+                    new FilePickerFileType("Формат PNG (*.png)")
+                    {
+                        Patterns = new[] { "*.png" }
+                    },
+                    new FilePickerFileType("Формат JPEG (*.jpg,*.jpeg)")
+                    {
+                        Patterns = new[] { "*.jpg", "*.jpeg" }
+                    },
+                    new FilePickerFileType("Формат BMP (*.bmp)")
+                    {
+                        Patterns = new[] { "*.bmp" }
+                    },
+                    new FilePickerFileType("Формат GIF (*.gif)")
+                    {
+                        Patterns = new[] { "*.gif" }
+                    },
+                    new FilePickerFileType("Таблица Excel (*.xlsx)")
+                    {
+                        Patterns = new[] { "*.xlsx" }
+                    }
+                }
+            });
+        if (file is null)
+        {
+            return;
+        }
+
+        // Turns the picker's URI into a local file-system path with escaped characters decoded.
+        var path = new Uri(file.Path.AbsolutePath).LocalPath;
+        var fi = Path.GetExtension(path);
+        // The file is created before the format is decided, so a name matching no branch below
+        // ends up as an empty file.
+        await using var fs = new FileStream(path, FileMode.Create);
+        // Extension matching is an ordinal, case-sensitive substring test, so ".PNG" matches none
+        // of the branches.
+        if (!fi.Contains("xlsx"))
+        {
+            var bitm = SaveTools.ExportControlImageBasic(control);
+            SKData? data = null;
+            if (fi.Contains("png"))
+            {
+                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Png, quality);
+            }
+            else if (fi.Contains("jpg") || fi.Contains("jpeg"))
+            {
+                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Jpeg, quality);
+            }
+            else if (fi.Contains("bmp"))
+            {
+                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Bmp, quality);
+            }
+            else if (fi.Contains("gif"))
+            {
+                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Gif, quality);
+            }
+
+            // The null-conditional covers the case where no branch matched.
+            data?.SaveTo(fs);
+        }
+        else
+        {
+            // ToSheet fills a single default sheet. Write with leaveOpen false closes the stream
+            // itself, and the later dispose of an already closed FileStream does nothing.
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet();
+            dataTable.ToSheet(ref sheet);
+            workbook.Write(fs, false);
+        }
+    }
+
+
+    /// <summary>
+    /// Same flow as SaveChart without the Excel choice. The bitmap is rendered before the file is
+    /// created.
+    /// </summary>
+    public static async Task SaveControl(Control control, string nameFile,
+        int quality = 500)
+    {
+        var mainWindow = Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop
+            ? desktop.MainWindow
+            : null;
+        TopLevel? topLevel = null;
+        if (mainWindow is not null)
+        {
+            topLevel = TopLevel.GetTopLevel(mainWindow);
+        }
+
+        if (topLevel is null)
+        {
+            return;
+        }
+
+        var file = await topLevel.StorageProvider.SaveFilePickerAsync(
+            new FilePickerSaveOptions
+            {
+                Title = "Сохранить",
+                FileTypeChoices = new[]
+                {
+                    new FilePickerFileType("Формат PNG (*.png)")
+                    {
+                        Patterns = new[] { "*.png" }
+                    },
+                    new FilePickerFileType("Формат JPEG (*.jpg,*.jpeg)")
+                    {
+                        Patterns = new[] { "*.jpg", "*.jpeg" }
+                    },
+                    new FilePickerFileType("Формат BMP (*.bmp)")
+                    {
+                        Patterns = new[] { "*.bmp" }
+                    },
+                    new FilePickerFileType("Формат GIF (*.gif)")
+                    {
+                        Patterns = new[] { "*.gif" }
+                    }
+                }
+            });
+        if (file is null)
+        {
+            return;
+        }
+
+        var path = new Uri(file.Path.AbsolutePath).LocalPath;
+        var fi = Path.GetExtension(path);
+        var bit = ExportControlImageBasic(control);
+        await using (var fs = new FileStream(path, FileMode.Create))
+        {
+            SKData? data = null;
+            if (fi.Contains("png"))
+            {
+                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Png, quality);
+            }
+            else if (fi.Contains("jpg") || fi.Contains("jpeg"))
+            {
+                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Jpeg, quality);
+            }
+            else if (fi.Contains("bmp"))
+            {
+                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Bmp, quality);
+            }
+            else if (fi.Contains("gif"))
+            {
+                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Gif, quality);
+            }
+
+            data?.SaveTo(fs);
+        }
+    }
+
+    /// <summary>
+    /// Does nothing for a null control. The format is found by searching the whole returned path
+    /// for ".png", ".jpg"/".jpeg", ".bmp" and ".gif", in that order, with the first hit winning.
+    /// </summary>
+    public static async Task ShowSaveControlDialogWindow(Control? control, string nameFile,
+        int quality = 500)
+    {
+        if (control is not null)
+        {
+            var mainWindow = Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop
+                ? desktop.MainWindow
+                : null;
+            var dialog = new SaveFileDialog
+            {
+                Filters = new()
+                {
+                    new FileDialogFilter
+                    {
+                        Name = "Формат PNG (*.png)",
+                        Extensions = { "png" }
+                    },
+                    new FileDialogFilter
+                    {
+                        Name = "Формат JPEG (*.jpg,*.jpeg)",
+                        Extensions = { "jpg", "jpeg" }
+                    },
+                    new FileDialogFilter
+                    {
+                        Name = "Формат BMP (*.bmp)",
+                        Extensions = { "bmp" }
+                    },
+                    new FileDialogFilter
+                    {
+                        Name = "Формат GIF (*.gif)",
+                        Extensions = { "gif" }
+                    }
+                },
+                Title = "Сохранение",
+                InitialFileName = nameFile
+            };
+            var result = await dialog.ShowAsync(mainWindow);
+            if (result is not null)
+            {
+                var bit = ExportControlImageBasic(control);
+
+                await using var fs = new FileStream(result, FileMode.Create);
+
+                if (result.Contains(".png"))
+                {
+                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Png, quality).SaveTo(fs);
+                }
+                else if (result.Contains(".jpg") || result.Contains(".jpeg"))
+                {
+                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Jpeg, quality).SaveTo(fs);
+                }
+                else if (result.Contains(".bmp"))
+                {
+                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Bmp, quality).SaveTo(fs);
+                }
+                else if (result.Contains(".gif"))
+                {
+                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Gif, quality).SaveTo(fs);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Renders the control at its desired size at 96 DPI, one pixel per device-independent unit,
+    /// and returns a SkiaSharp bitmap. The control must be non-null and already measured, or the
+    /// size is zero.
+    /// </summary>
+    public static SKBitmap ExportControlImageBasic(Control? control)
+    {
+        // Kept so the control can be arranged back at this size after rendering.
+        var s = control.DesiredSize;
+        // Arranging at the origin makes the render start at the top-left corner rather than at the
+        // control's layout offset.
+        control.Arrange(new Rect(control.DesiredSize));
+        var cw = control.Bounds.Width;
+        var ch = control.Bounds.Height;
+        var w = (int)cw;
+        // The casts truncate. For example, a desired size of 300.7 x 200.2 gives a 300 x 200
+        // bitmap.
+        var h = (int)ch;
+
+
+        var printSize = new PixelSize(w, h);
+        var printDpi = new Vector(96, 96);
+        var rt = new RenderTargetBitmap(printSize, printDpi);
+        rt.Render(control);
+        // Restores the desired size at the origin, not necessarily the rectangle the control had
+        // before.
+        control.Arrange(new Rect(s));
+        var ms = new MemoryStream();
+        // Avalonia saves as PNG, and SkiaSharp decodes that data back into a bitmap. This round
+        // trip is how the pixels cross between the two libraries.
+        rt.Save(ms);
+        var bit = SKBitmap.FromImage(SKImage.FromEncodedData(ms.ToArray()));
+        return bit;
+    }
+
+    /// <summary>
+    /// Only Panel and TemplatedControl expose a background here. Other element types give null.
+    /// </summary>
+    private static IBrush? GetBackground(this StyledElement element)
+    {
+        if (element is Panel panel)
+        {
+            return panel.Background;
+        }
+
+        if (element is TemplatedControl templatedControl)
+        {
+            return templatedControl.Background;
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Walks up the Parent chain to the first element with a set background, and falls back to
+    /// black at the root. An unset background and an unsupported type both move on to the parent.
+    /// </summary>
+    private static IBrush GetBackgroundEffective(this StyledElement? element)
+    {
+        if (element is null)
+        {
+            return new SolidColorBrush(Colors.Black);
+        }
+
+        return element.GetBackground() ?? GetBackgroundEffective(element.Parent);
+    }
+
+    /// <summary>
+    /// Throws NotSupportedException for elements that are neither a Panel nor a TemplatedControl.
+    /// </summary>
+    private static void SetBackground(this StyledElement element, IBrush background)
+    {
+        if (element is Panel panel)
+        {
+            panel.Background = background;
+            return;
+        }
+
+        if (element is TemplatedControl templatedControl)
+        {
+            templatedControl.Background = background;
+            return;
+        }
+
+        throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,104 @@
+using Avalonia.Media;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Eremex.AvaloniaUI.Charts;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using SyvaRa;
+using CommunityToolkit.Mvvm.Input;
+using System.Linq;
+
+namespace GarlaRel;
+
+public partial class BarsChart : ObservableObject
+{
+    [ObservableProperty] string _name = "";
+
+    [ObservableProperty] SettingsAxis _axisX;
+
+    [ObservableProperty] SettingsAxis _axisY;
+
+    [ObservableProperty] SortedNumericDataAdapter _dataAdapter;
+
+    [ObservableProperty] IList<(double, double)> _data;
+
+    [ObservableProperty] bool _isVisibleShowCrosshair;
+    [ObservableProperty] Color _color;
+    [ObservableProperty] bool _autoColor = true;
+
+    public BarsChart()
+    {
+        AxisX = new();
+        AxisY = new();
+        // DataAdapter must exist before Data is assigned, because setting Data runs OnDataChanged,
+        // which fills the adapter.
+        DataAdapter = new();
+        Data = new List<(double, double)>();
+        // This random colour stays whenever automatic colouring is off or there is no running
+        // application.
+        Color = RandomColors.GetNextColor();
+        UpdateColorChart();
+
+        if (Avalonia.Application.Current != null)
+        {
+            Avalonia.Application.Current.ActualThemeVariantChanged += Current_ActualThemeVariantChanged;
+        }
+
+        Name = "Спектр";
+    }
+
+    private void Current_ActualThemeVariantChanged(object? sender, EventArgs e)
+    {
+        UpdateColorChart();
+    }
+
+    public void SetData(double[] freqs, double[] values)
+    {
+        var list = new List<(double, double)>();
+
+        // Pairs stop at the shorter array, so extra frequencies or values are dropped.
+        for (int i = 0; i < freqs.Length && i < values.Length; i++)
+        {
+            list.Add((freqs[i], values[i]));
+        }
+
+        Data = list;
+    }
+
+
+    [RelayCommand]
+    async Task Save()
+    {
+
+    }
+
+    partial void OnDataChanged(IList<(double, double)> value)
+    {
+        // This runs only when Data gets a different list; SetData always builds a new one, so the
+        // adapter is refilled.
+        DataAdapter.Clear();
+        DataAdapter.AddRange(value.ToList());
+    }
+
+    private void UpdateColorChart()
+    {
+        if (AutoColor)
+        {
+            if (Avalonia.Application.Current != null)
+            {
+                if (Avalonia.Application.Current.TryFindResource("Outline/Accent/Focus", Avalonia.Application.Current.ActualThemeVariant, out var color))
+                {
+                    var c = color as SolidColorBrush;
+                    if (c != null)
+                    {
+                        Color = c.Color;
+                        return;
+                    }
+                }
+
+                // Used when the theme resource is missing or is not a solid brush.
+                Color = Avalonia.Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? Colors.White : Colors.Blue;
+            }
+        }
+    }
+}

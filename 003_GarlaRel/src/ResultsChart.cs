@@ -1,0 +1,167 @@
+using Avalonia.Media;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Eremex.AvaloniaUI.Charts;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using Avalonia.Controls.ApplicationLifetimes;
+using CommunityToolkit.Mvvm.Input;
+using Avalonia;
+using System.Linq;
+using NPOI.HSSF.Util;
+using NPOI.SS.Util;
+using NPOI.SS.UserModel;
+using NPOI.HSSF.UserModel;
+using System.IO;
+using System;
+
+namespace GarlaRel;
+
+public partial class MarkerFrequency : ObservableObject
+{
+    [ObservableProperty]
+    private bool _isVisible;
+    [ObservableProperty]
+    private Avalonia.Media.Color? _color;
+}
+
+public partial class MarkerLimit : ObservableObject
+{
+    [ObservableProperty]
+    private bool _isVisible;
+    [ObservableProperty]
+    private Avalonia.Media.Color? _color;
+}
+
+public partial class ResultsChart : ObservableObject
+{
+    [ObservableProperty]
+    private bool _isVisibleLegend = true;
+    [ObservableProperty]
+    private bool _isVisibleShowCrosshair;
+
+    [ObservableProperty]
+    private MarkerSpectrumChart _markerLimit;
+
+    /// <summary>
+    /// The marker is added to the left axis only when the first marker is set on a null value.
+    /// Later replacements or clearing never touch AxisLeft.Markers.
+    /// </summary>
+    partial void OnMarkerLimitChanged(MarkerSpectrumChart oldValue, MarkerSpectrumChart newValue)
+    {
+        if (oldValue is null && newValue is not null)
+        {
+            AxisLeft.Markers.Add(newValue);
+        }
+    }
+
+    [ObservableProperty]
+    ObservableCollection<SeriesResultsViewModel> _results;
+    [ObservableProperty]
+    ObservableCollection<SeriesResultsViewModel> _resultsLeft;
+    [ObservableProperty]
+    ObservableCollection<SeriesResultsViewModel> _resultsRight;
+
+    [ObservableProperty]
+    SettingsAxis axisLeft;
+    [ObservableProperty]
+    SettingsAxis axisRight;
+    [ObservableProperty]
+    SettingsAxis axisBottom;
+
+    [ObservableProperty]
+    ObservableCollection<SettingsAxis> axesY;
+    [ObservableProperty]
+    ObservableCollection<SettingsAxis> axesX;
+
+    [ObservableProperty]
+    ObservableCollection<SettingsAxis> axes;
+
+    [RelayCommand]
+    private async Task Save()
+    {
+
+        FilePickerFileType pickerFileType = new("Excel(семейство .xls)")
+        {
+            Patterns = ["*.xlsx"],
+        };
+
+        // The storage provider is fetched on the UI thread. Outside a classic desktop lifetime it
+        // is null and Save does nothing.
+        IStorageProvider? storageProvider = Dispatcher.UIThread.Invoke(() =>
+        {
+            if (Application.Current!.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime mainWindow)
+            {
+                return mainWindow.MainWindow!.StorageProvider;
+            }
+            else
+            {
+                return null;
+            }
+        });
+        if (storageProvider is not null)
+        {
+            var file = await storageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+            {
+                Title = "Сохранить данные",
+                FileTypeChoices = new FilePickerFileType[] { pickerFileType }
+            });
+
+            if (file is not null)
+            {
+                // Only the series of Results are exported, flattened into one list. ResultsLeft
+                // and ResultsRight are not read here.
+                var collectionResults = Results.SelectMany(x => x.SeriesResults);
+                // The workbook is named after the chosen file without its extension, e.g.
+                // "run1.xlsx" gives "run1".
+                var excelName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
+                var xSSFWorkbook = SaveToExcel.WriteToExcel(collectionResults.ToList(), false, excelName);
+                // FileMode.Create overwrites an existing file at the chosen path.
+                using var FileStream = new FileStream(file.Path.LocalPath, FileMode.Create, FileAccess.Write);
+                xSSFWorkbook!.Write(FileStream);
+                xSSFWorkbook!.Close();
+
+            }
+        }
+    }
+
+    public ResultsChart()
+    {
+        // The collections start empty, so Save can flatten Results before any series is added.
+        Results = [];
+
+        ResultsLeft = [];
+
+        ResultsRight = [];
+
+        AxisBottom = new SettingsAxis
+        {
+            AllowScrolling = true,
+            AllowZooming = true,
+            IsAutoScale = true
+        };
+
+        AxisLeft = new SettingsAxis
+        {
+            AllowScrolling = true,
+            AllowZooming = true,
+            IsAutoScale = true,
+            Key = "Left"
+        };
+
+        AxisRight = new SettingsAxis
+        {
+            AllowScrolling = true,
+            AllowZooming = true,
+            IsAutoScale = true,
+            Key = "Right",
+            AxisPosition = AxisPosition.Right
+        };
+
+        // Axes and AxesY list only the left and bottom axes.
+        Axes = [AxisLeft, AxisBottom];
+        AxesY = [AxisLeft];
+        AxesX = [AxisBottom];
+    }
+}
