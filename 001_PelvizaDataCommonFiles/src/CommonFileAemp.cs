@@ -1,6 +1,4 @@
 using Avalonia.Controls;
-using callBackDll;
-using Eremex.AvaloniaUI.Controls.Grid;
 using SyvaRa;
 using SyvaRa.Extensions;
 using System;

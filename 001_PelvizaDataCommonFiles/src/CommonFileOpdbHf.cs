@@ -1,6 +1,4 @@
 using Avalonia.Controls;
-using callBackDll;
-using Eremex.AvaloniaUI.Controls.Grid;
 using SyvaRa;
 using SyvaRa.Extensions;
 using System;
@@ -120,7 +118,7 @@ namespace PelvizaData.CommonFiles
         public static async Task<bool> ShowQuestionImportOpdbHfAsync(Methods methodinFile, Methods needMethod) => await BaseMessages.ShowQuestionAsync($"Данный файл содержит данные для \"{GetNameMethod(methodinFile)}\".\nХотите продолжить импорт?");
         #endregion
 
-        public static async Task ShowMessageConvertedDataOpdbHfAsync() => await MessageBox.MessageBoxWindow.ShowInfo($"Данный файл содержит данные в других единицах измерения. При импорте они были конвертированы");
+        public static async Task ShowMessageConvertedDataOpdbHfAsync() => await SyvaRa.MessageBox.MessageBoxWindow.ShowInfo($"Данный файл содержит данные в других единицах измерения. При импорте они были конвертированы");
 
         public CommonFileOpdbHf(Methods typeData, bool isCheckDanger = true)
         {

@@ -10,6 +10,15 @@ using static PelvizaData.CommonFiles.CommonFileOpdbLf;
 
 namespace PelvizaData.CommonFiles;
 
+public class TablePelvizaLfColumnsData
+{
+    public TableDataViewModel TableData;
+    public ColumnTableDataViewModel? ColumnFrequencyLf;
+    public ColumnTableDataViewModel? ColumnMicrophone;
+    public ColumnTableDataViewModel? ColumnSignalNoise;
+    public ColumnTableDataViewModel? ColumnNoise;
+}
+
 /// <summary>
 /// Reads and writes one measurement table as an XML DataSet named DataLf, holding an Info table
 /// with the method, a Data table with the rows, and optionally a table of instrument settings.

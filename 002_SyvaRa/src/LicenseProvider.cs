@@ -11,6 +11,8 @@ public class LicenseProvider
     {
         ControlsLicenseManager.SetRuntimeLicenseOwner(new LicenseProvider(),
         "Example Licensee",
-        "LICENSE-KEY-PLACEHOLDER");
+        "",
+        "LICENSE-KEY-PLACEHOLDER",
+        "");
     }
 }

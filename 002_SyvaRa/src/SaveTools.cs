@@ -18,6 +18,14 @@ namespace SyvaRa;
 
 public static class SaveTools
 {
+    private static readonly FilePickerFileType[] ImageFileTypes =
+    [
+        new("Формат PNG (*.png)") { Patterns = ["*.png"] },
+        new("Формат JPEG (*.jpg,*.jpeg)") { Patterns = ["*.jpg", "*.jpeg"] },
+        new("Формат BMP (*.bmp)") { Patterns = ["*.bmp"] },
+        new("Формат GIF (*.gif)") { Patterns = ["*.gif"] }
+    ];
+
     /// <summary>
     /// FileMode.Create truncates any existing file before SaveLayout writes, so a failure partway
     /// leaves a short or empty file.
@@ -174,25 +182,7 @@ public static class SaveTools
             new FilePickerSaveOptions
             {
                 Title = "Сохранить",
-                FileTypeChoices = new[]
-                {
-                    new FilePickerFileType("Формат PNG (*.png)")
-                    {
-                        Patterns = new[] { "*.png" }
-                    },
-                    new FilePickerFileType("Формат JPEG (*.jpg,*.jpeg)")
-                    {
-                        Patterns = new[] { "*.jpg", "*.jpeg" }
-                    },
-                    new FilePickerFileType("Формат BMP (*.bmp)")
-                    {
-                        Patterns = new[] { "*.bmp" }
-                    },
-                    new FilePickerFileType("Формат GIF (*.gif)")
-                    {
-                        Patterns = new[] { "*.gif" }
-                    }
-                }
+                FileTypeChoices = ImageFileTypes
             });
         if (file is null)
         {
@@ -238,35 +228,19 @@ public static class SaveTools
             var mainWindow = Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop
                 ? desktop.MainWindow
                 : null;
-            var dialog = new SaveFileDialog
+            var storageProvider = mainWindow is null ? null : TopLevel.GetTopLevel(mainWindow)?.StorageProvider;
+            if (storageProvider is null)
             {
-                Filters = new()
-                {
-                    new FileDialogFilter
-                    {
-                        Name = "Формат PNG (*.png)",
-                        Extensions = { "png" }
-                    },
-                    new FileDialogFilter
-                    {
-                        Name = "Формат JPEG (*.jpg,*.jpeg)",
-                        Extensions = { "jpg", "jpeg" }
-                    },
-                    new FileDialogFilter
-                    {
-                        Name = "Формат BMP (*.bmp)",
-                        Extensions = { "bmp" }
-                    },
-                    new FileDialogFilter
-                    {
-                        Name = "Формат GIF (*.gif)",
-                        Extensions = { "gif" }
-                    }
-                },
+                return;
+            }
+
+            var file = await storageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+            {
+                FileTypeChoices = ImageFileTypes,
                 Title = "Сохранение",
-                InitialFileName = nameFile
-            };
-            var result = await dialog.ShowAsync(mainWindow);
+                SuggestedFileName = nameFile
+            });
+            var result = file is null ? null : new Uri(file.Path.AbsolutePath).LocalPath;
             if (result is not null)
             {
                 var bit = ExportControlImageBasic(control);

@@ -1,4 +1,5 @@
 using System;
+using TypeUnitMeasure = SyvaRa.UnitMeasure.Types;
 
 namespace SyvaRa;
 

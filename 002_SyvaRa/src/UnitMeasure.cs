@@ -35,7 +35,8 @@ public partial class UnitMeasure : ObservableObject
         Pa,
         dB_Pa,
         m_c2,
-        dB_m_c2
+        dB_m_c2,
+        None
     }
 
     /// <summary>

@@ -1,8 +1,11 @@
+using Avalonia.Controls;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Eremex.AvaloniaUI.Charts;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Threading.Tasks;
 using SyvaRa;
 using CommunityToolkit.Mvvm.Input;
@@ -66,10 +69,22 @@ public partial class BarsChart : ObservableObject
     }
 
 
+    /// <summary>
+    /// Asks for an xlsx file and writes the bars there, the axis labels as headers.
+    /// </summary>
     [RelayCommand]
     async Task Save()
     {
+        var path = await FileTools.ShowSaveDialogWindow(Name, FileTools.EXTENSION_FILE_EXCEL);
+        if (path is null) return;
 
+        DataTable dataTable = new();
+        dataTable.Columns.Add(AxisX.Label, typeof(double));
+        dataTable.Columns.Add(AxisY.Label, typeof(double));
+        foreach (var (x, y) in Data) dataTable.Rows.Add(x, y);
+
+        using var fileStream = FileTools.OpenFileStream(path, FileMode.Create);
+        if (fileStream is not null) SaveToExcel.WriteToExcel(dataTable, Path.GetFileNameWithoutExtension(path)).Write(fileStream);
     }
 
     partial void OnDataChanged(IList<(double, double)> value)

@@ -13,7 +13,7 @@ public partial class BarsChartView : UserControl
 {
     public BarsChartView()
     {
-        // Builds the chart from XAML; its bindings expect a BaseChartViewModel DataContext.
+        // Builds the chart from XAML; its bindings expect a BarsChart DataContext.
         InitializeComponent();
     }
 }

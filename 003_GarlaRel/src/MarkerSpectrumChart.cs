@@ -1,9 +1,7 @@
 using Avalonia.Media;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Eremex.Avalonia.Icons.Legacy;
 using SolriTra;
-using PelvizaAnaliser;
 using SyvaRa;
 using System.Diagnostics.CodeAnalysis;
 

@@ -156,7 +156,7 @@ public partial class ResultsChart : ObservableObject
             AllowZooming = true,
             IsAutoScale = true,
             Key = "Right",
-            AxisPosition = AxisPosition.Right
+            AxisPosition = AxisPosition.Far
         };
 
         // Axes and AxesY list only the left and bottom axes.

@@ -1,7 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
-using GarlaRel.Charts.SpectrumChart.Markers;
 
 namespace GarlaRel;
 
@@ -11,7 +10,7 @@ public partial class SettingsMarkersSpectrumView : UserControl
     /// Default 65 applies until a style or local value overrides it.
     /// </summary>
     public static readonly StyledProperty<double> WidthLabelProperty =
-        AvaloniaProperty.Register<MarkersSpectrum, double>(nameof(WidthLabel), 65);
+        AvaloniaProperty.Register<SettingsMarkersSpectrumView, double>(nameof(WidthLabel), 65);
 
     public double WidthLabel
     {
@@ -20,7 +19,7 @@ public partial class SettingsMarkersSpectrumView : UserControl
     }
 
     public static readonly StyledProperty<double> WidthSetValueProperty =
-        AvaloniaProperty.Register<MarkersSpectrum, double>(nameof(WidthSetValue), 200);
+        AvaloniaProperty.Register<SettingsMarkersSpectrumView, double>(nameof(WidthSetValue), 200);
 
     public double WidthSetValue
     {

@@ -283,7 +283,7 @@ namespace GarlaRel
             {
                 value = ChartSpectrum.GetValueNoiseMarker(
                     new ChartSpectrum.NoiseMarkerArgs(
-                        position, Period, OffsetX, AxisX.Stop - AxisX.Start
+                        position, Period, OffsetX, AxisX.Stop - AxisX.Start, Data
                     )
                 );
             }

@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.Input;
 using Eremex.AvaloniaUI.Charts;
 using SyvaRa;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -22,6 +23,17 @@ public partial class SpectrumChartView : UserControl
     {
         get => GetValue(SaveCommandProperty);
         set => SetValue(SaveCommandProperty, value);
+    }
+    /// <summary>
+    /// Полосы, которые вызывающий код показывает на оси X
+    /// </summary>
+    public static readonly StyledProperty<IEnumerable<SpanMarkerSpectrumViewModel>?> SpanMarkersProperty =
+            AvaloniaProperty.Register<SpectrumChartView, IEnumerable<SpanMarkerSpectrumViewModel>?>(nameof(SpanMarkers));
+
+    public IEnumerable<SpanMarkerSpectrumViewModel>? SpanMarkers
+    {
+        get => GetValue(SpanMarkersProperty);
+        set => SetValue(SpanMarkersProperty, value);
     }
     public SpectrumChartView()
     {
@@ -61,7 +73,7 @@ public partial class SpectrumChartView : UserControl
                             // clamped to the Data range, then turned back into an axis value. For
                             // example, OffsetX 100, Period 10 and x 137 give 3.7, which rounds to
                             // 4, so the marker lands at 140.
-                            var pointMove = (int)Math.Round((temp.AxesX.First().Value - spectrumChart.OffsetX)
+                            var pointMove = (int)Math.Round(((double)temp.AxesX.First().Value - spectrumChart.OffsetX)
                                 / spectrumChart.Period);
                             if (pointMove < 0) pointMove = 0;
                             else if (pointMove >= spectrumChart.Data.Count) pointMove = spectrumChart.Data.Count - 1;
@@ -124,7 +136,7 @@ public partial class SpectrumChartView : UserControl
     /// <param name="pointert">Данные о положении курсора</param>
     private MarkerSpectrumChart GetLineUnderMouse(CartesianChart cartesianChart, SpectrumChart spectrumChart, PointerPoint pointert)
     {
-        var chartPoint = cartesianChart.ScreenPointToDiagramPoint(pointert.Position).AxesX.First().Value;
+        var chartPoint = (double)cartesianChart.ScreenPointToDiagramPoint(pointert.Position).AxesX.First().Value;
 
         double limitation = 0;
         // The hit tolerance is 1% of the X axis span, so an axis from 0 to 1000 accepts within 10

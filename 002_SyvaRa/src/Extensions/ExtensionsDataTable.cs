@@ -135,7 +135,6 @@ namespace SyvaRa.Extensions
         public static DataColumn InsertColumn(this DataTable table, int index, string tag)
         {
             var column = table.Columns.Add(tag);
-            table.Columns.RemoveAt(table.Rows.Count - 1);
 
             column.SetOrdinal(index);
 

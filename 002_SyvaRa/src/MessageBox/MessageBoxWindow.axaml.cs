@@ -118,81 +118,24 @@ namespace SyvaRa.MessageBox;
   }
 
   public static async Task<bool> Show(MessageBoxSettings dialogWindowSettings) {
-   // Resizing and size-to-content apply only when neither width nor height is given. For example,
-   // width 500 with no height gives Manual sizing and no resizing. Result starts as Cancel, so
-   // closing without pressing a button returns false.
-   var viewModel = new MessageBoxViewModel {
-    TypeDialogWindow    = dialogWindowSettings.TypeDialogWindow,
-    TitleBox            = dialogWindowSettings.Title,
-    Message             = dialogWindowSettings.Message,
-    HeightBox           = dialogWindowSettings.PanelHeight,
-    WidthBox            = dialogWindowSettings.PanelWidth,
-    CanResizeBox        = dialogWindowSettings.PanelWidth == null && dialogWindowSettings.PanelHeight == null && dialogWindowSettings.CanResize,
-    Image               = dialogWindowSettings.TypeImage,
-    Panel               = dialogWindowSettings.Panel, 
-    Result              = TypeButtonMessageBox.Cancel,
-    SizeToContentBox    = dialogWindowSettings.PanelWidth == null && dialogWindowSettings.PanelHeight == null ? SizeToContent.WidthAndHeight : SizeToContent.Manual,
-    AddFooterStackPanel = dialogWindowSettings.ContentFooter is not null
-   };
-   // Custom with null Buttons matches no case and leaves viewModel.Buttons untouched, along with
-   // DefaultFocus.
-   switch (dialogWindowSettings.TypeButtons) {
-    case TypeButtonsMessageBox.Ok: {
-     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Ok)];
-     viewModel.DefaultFocus = TypeButtonMessageBox.Ok;
-     break;
-    }
-    case TypeButtonsMessageBox.OkCancel: {
-     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Ok), new ButtonMessageBoxViewModel(TypeButtonMessageBox.Cancel)];
-     viewModel.DefaultFocus = TypeButtonMessageBox.Ok;
-     break;
-    }
-    case TypeButtonsMessageBox.YesNo: {
-     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Yes), new ButtonMessageBoxViewModel(TypeButtonMessageBox.No)];
-     viewModel.DefaultFocus = TypeButtonMessageBox.Yes;
-     break;
-    }
-    case TypeButtonsMessageBox.YesNoCancel: {
-     viewModel.Buttons      = [new ButtonMessageBoxViewModel(TypeButtonMessageBox.Yes), new ButtonMessageBoxViewModel(TypeButtonMessageBox.No), new ButtonMessageBoxViewModel(TypeButtonMessageBox.Cancel)];
-     viewModel.DefaultFocus = TypeButtonMessageBox.Yes;
-     break;
-    }
-    case TypeButtonsMessageBox.Custom when dialogWindowSettings.Buttons is not null: {
-     viewModel.Buttons = dialogWindowSettings.Buttons;
-     break;
-    }
-   }
+   var viewModel = new MessageBoxViewModel();
+   viewModel.SetSetting(dialogWindowSettings);
 
-   // For standard button sets, caller buttons are appended after the standard ones.
-   if (dialogWindowSettings.TypeButtons != TypeButtonsMessageBox.Custom && dialogWindowSettings.Buttons is not null) {
-    viewModel.Buttons!.AddRange(dialogWindowSettings.Buttons);
-   }
-
-   // Initializer values are set after the constructor runs, so they replace its NoChrome and
-   // non-resizable defaults.
-   var messageBoxWindow = new MessageBoxWindow {
-    DataContext              = viewModel,
-    CanResize                = viewModel.CanResizeBox,
-    WindowStartupLocation    = WindowStartupLocation.CenterOwner,
-    Title                    = viewModel.TitleBox,
-    ExtendClientAreaChromeHints = ExtendClientAreaChromeHints.Default,
-    SizeToContent            = viewModel.SizeToContentBox,
-   };
+   var messageBoxWindow = new MessageBoxWindow { DataContext = viewModel, CanResize = viewModel.CanResizeBox == true };
+   viewModel.Close = messageBoxWindow.Close;
 
    await messageBoxWindow.ShowTaskMainWindow();
-   
-   // Ok, Switch and Yes count as confirmation. Cancel, No and any other result give false.
-   return viewModel.Result == TypeButtonMessageBox.Ok || viewModel.Result == TypeButtonMessageBox.Switch || viewModel.Result == TypeButtonMessageBox.Yes;
+
+   // Ok and Yes count as confirmation. Cancel, No and closing without a button give false.
+   return viewModel.Result == TypeResultMessageBox.Ok || viewModel.Result == TypeResultMessageBox.Yes;
   }
 
   /// <summary>
-  /// Defaults for a window built directly. Show replaces the chrome hints, resizing and startup
-  /// location.
+  /// Defaults for a window built directly; the view model's bindings set resizing and sizing.
   /// </summary>
   public MessageBoxWindow() {
    InitializeComponent();
    WindowStartupLocation       = WindowStartupLocation.CenterOwner;
-   ExtendClientAreaChromeHints = ExtendClientAreaChromeHints.NoChrome;
    CanResize                   = false;
   }
  }

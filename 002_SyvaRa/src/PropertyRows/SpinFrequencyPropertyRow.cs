@@ -36,7 +36,7 @@ public class SpinFrequencyPropertyRow : BasePropertyRow
     {
         Caption = parameters.Caption;
         DataTemplate = new DataTemplate();
-        DataTemplate.Content = (_) =>
+        DataTemplate.Content = (IServiceProvider _) =>
         {
             var spin = new SpinFrequencyEditor
             {

@@ -40,7 +40,7 @@ public class SpinPropertyRow : BasePropertyRow
     {
         Caption = parameters.Caption;
         DataTemplate = new DataTemplate();
-        DataTemplate.Content = (_) =>
+        DataTemplate.Content = (IServiceProvider _) =>
         {
             var spin = new SpinEditor
             {
