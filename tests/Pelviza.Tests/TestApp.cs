@@ -1,0 +1,81 @@
+using Avalonia;
+using Avalonia.Automation.Peers;
+using Avalonia.Automation.Provider;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Eremex.AvaloniaUI.Themes.DeltaDesign;
+using Pelviza.Tests;
+
+[assembly: AvaloniaTestApplication(typeof(TestApp))]
+
+namespace Pelviza.Tests;
+
+/// <summary>
+/// The host's part, as a program does it: the suite's theme, and a desktop lifetime whose main
+/// window owns the dialogs.
+/// </summary>
+public class TestApp : Application
+{
+    private static readonly ClassicDesktopStyleApplicationLifetime lifetime = new() { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+
+    /// <summary>
+    /// The lifetime can only be set before the services are registered.
+    /// </summary>
+    public override void RegisterServices()
+    {
+        ApplicationLifetime = lifetime;
+        base.RegisterServices();
+    }
+
+    public override void Initialize() => Styles.Add(new DeltaDesignTheme());
+
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<TestApp>()
+        .UseSkia()
+        .WithInterFont()
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+
+    /// <summary>
+    /// A shown main window, as the program has.
+    /// </summary>
+    public override void OnFrameworkInitializationCompleted()
+    {
+        lifetime.MainWindow = new Window { Width = 800, Height = 600 };
+        lifetime.MainWindow.Show();
+        base.OnFrameworkInitializationCompleted();
+    }
+
+    /// <summary>
+    /// Shows the control in a window and lays it out.
+    /// </summary>
+    public static Window Show(Control control, double width = 800, double height = 600)
+    {
+        var window = new Window { Width = width, Height = height, Content = control };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        return window;
+    }
+
+    /// <summary>
+    /// The dialog the main window shows last.
+    /// </summary>
+    public static Window OpenDialog()
+    {
+        Dispatcher.UIThread.RunJobs();
+        return lifetime.MainWindow!.OwnedWindows.Last();
+    }
+
+    /// <summary>
+    /// The open dialog of the main window; presses its button with the given caption.
+    /// </summary>
+    public static Window PressDialogButton(string caption)
+    {
+        var dialog = OpenDialog();
+        var button = dialog.GetVisualDescendants().OfType<Button>().First(b => Equals(b.Content, caption));
+        ControlAutomationPeer.CreatePeerForElement(button).GetProvider<IInvokeProvider>()!.Invoke();
+        Dispatcher.UIThread.RunJobs();
+        return dialog;
+    }
+}
