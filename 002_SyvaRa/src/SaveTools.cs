@@ -13,6 +13,8 @@ using Eremex.AvaloniaUI.Controls.Docking;
 using NPOI.XSSF.UserModel;
 using SyvaRa.Extensions;
 using SkiaSharp;
+using SixLabors.ImageSharp.Formats.Bmp;
+using SixLabors.ImageSharp.Formats.Gif;
 
 namespace SyvaRa;
 
@@ -135,11 +137,11 @@ public static class SaveTools
             }
             else if (fi.Contains("bmp"))
             {
-                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Bmp, quality);
+                data = Encode(bitm, SKEncodedImageFormat.Bmp, quality);
             }
             else if (fi.Contains("gif"))
             {
-                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Gif, quality);
+                data = Encode(bitm, SKEncodedImageFormat.Gif, quality);
             }
 
             // The null-conditional covers the case where no branch matched.
@@ -205,11 +207,11 @@ public static class SaveTools
             }
             else if (fi.Contains("bmp"))
             {
-                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Bmp, quality);
+                data = Encode(bit, SKEncodedImageFormat.Bmp, quality);
             }
             else if (fi.Contains("gif"))
             {
-                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Gif, quality);
+                data = Encode(bit, SKEncodedImageFormat.Gif, quality);
             }
 
             data?.SaveTo(fs);
@@ -257,14 +259,26 @@ public static class SaveTools
                 }
                 else if (result.Contains(".bmp"))
                 {
-                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Bmp, quality).SaveTo(fs);
+                    Encode(bit, SKEncodedImageFormat.Bmp, quality).SaveTo(fs);
                 }
                 else if (result.Contains(".gif"))
                 {
-                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Gif, quality).SaveTo(fs);
+                    Encode(bit, SKEncodedImageFormat.Gif, quality).SaveTo(fs);
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// SkiaSharp encodes PNG and JPEG only; BMP and GIF are encoded by ImageSharp from the PNG.
+    /// </summary>
+    private static SKData Encode(SKBitmap bitmap, SKEncodedImageFormat format, int quality)
+    {
+        using var png = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, quality);
+        using var image = SixLabors.ImageSharp.Image.Load(png.ToArray());
+        using var stream = new MemoryStream();
+        image.Save(stream, format == SKEncodedImageFormat.Gif ? new GifEncoder() : new BmpEncoder());
+        return SKData.CreateCopy(stream.ToArray());
     }
 
     /// <summary>

@@ -3,6 +3,8 @@ using Avalonia.Automation.Peers;
 using Avalonia.Automation.Provider;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Dialogs;
+using Avalonia.Dialogs.Internal;
 using Avalonia.Headless;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
@@ -35,7 +37,8 @@ public class TestApp : Application
     public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<TestApp>()
         .UseSkia()
         .WithInterFont()
-        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
+        .UseManagedSystemDialogs();
 
     /// <summary>
     /// A shown main window, as the program has.
@@ -73,9 +76,31 @@ public class TestApp : Application
     public static Window PressDialogButton(string caption)
     {
         var dialog = OpenDialog();
-        var button = dialog.GetVisualDescendants().OfType<Button>().First(b => Equals(b.Content, caption));
-        ControlAutomationPeer.CreatePeerForElement(button).GetProvider<IInvokeProvider>()!.Invoke();
-        Dispatcher.UIThread.RunJobs();
+        Press(dialog.GetVisualDescendants().OfType<Button>().First(b => Equals(b.Content, caption)));
         return dialog;
+    }
+
+    public static void Press(Button button)
+    {
+        var peer = ControlAutomationPeer.CreatePeerForElement(button);
+        if (peer.GetProvider<IToggleProvider>() is { } toggle) toggle.Toggle();
+        else peer.GetProvider<IInvokeProvider>()!.Invoke();
+        Dispatcher.UIThread.RunJobs();
+    }
+
+    /// <summary>
+    /// In the open file picker, goes to the file's folder and picks the file (an existing one, or
+    /// a new name when saving).
+    /// </summary>
+    public static void ChooseFile(string path)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        var chooser = OpenDialog().GetVisualDescendants().OfType<ManagedFileChooser>().First();
+        var viewModel = (ManagedFileChooserViewModel)chooser.DataContext!;
+        viewModel.Navigate(Path.GetDirectoryName(path)!, Path.GetFileName(path));
+        Dispatcher.UIThread.RunJobs();
+        viewModel.FileName = Path.GetFileName(path);
+        viewModel.Ok();
+        Dispatcher.UIThread.RunJobs();
     }
 }

@@ -45,14 +45,16 @@ public class SpinFrequencyPropertyRow : BasePropertyRow
             };
 
             // A missing path becomes an empty binding path, which binds to the whole data context
-            // rather than to nothing.
+            // rather than to nothing. Limits are bound only when a path is given, so the fixed
+            // limits below are not overridden.
             spin[!SpinFrequencyEditor.ValueProperty] = new Binding(parameters.BindingEditValue ?? "");
-            spin[!SpinFrequencyEditor.MinimumProperty] = new Binding(parameters.BindingMinValue ?? "");
-            spin[!SpinFrequencyEditor.MaximumProperty] = new Binding(parameters.BindingMaxValue ?? "");
+            if (parameters.BindingMinValue != null)
+                spin[!SpinFrequencyEditor.MinimumProperty] = new Binding(parameters.BindingMinValue);
+            if (parameters.BindingMaxValue != null)
+                spin[!SpinFrequencyEditor.MaximumProperty] = new Binding(parameters.BindingMaxValue);
             spin[!InputElement.IsEnabledProperty] = new Binding(parameters.BindingIsEnabled ?? "");
 
-            // Limits are assigned after the bindings; a binding that later delivers a value can
-            // override them. Without limits the editor spans the full double range.
+            // Without limits the editor spans the full double range.
             spin.Maximum = parameters.MaxValue ?? double.MaxValue;
             spin.Minimum = parameters.MinValue ?? double.MinValue;
             // Step falls back to 1 when no increment is given.

@@ -48,10 +48,13 @@ public class SpinPropertyRow : BasePropertyRow
                 HorizontalContentAlignment = HorizontalAlignment.Center
             };
  
-            // An absent path yields an empty path, which binds to the data context itself.
+            // An absent path yields an empty path, which binds to the data context itself. Limits are
+            // bound only when a path is given, so the fixed limits below are not overridden.
             spin[!SpinEditor.EditorValueProperty] = new Binding(parameters.BindingEditValue ?? "");
-            spin[!SpinEditor.MinimumProperty] = new Binding(parameters.BindingMinValue ?? "");
-            spin[!SpinEditor.MaximumProperty] = new Binding(parameters.BindingMaxValue ?? "");
+            if (parameters.BindingMinValue != null)
+                spin[!SpinEditor.MinimumProperty] = new Binding(parameters.BindingMinValue);
+            if (parameters.BindingMaxValue != null)
+                spin[!SpinEditor.MaximumProperty] = new Binding(parameters.BindingMaxValue);
             spin[!InputElement.IsEnabledProperty] = new Binding(parameters.BindingIsEnabled ?? "");
 
             // The editor works in decimal, so the double limits are cast; a double beyond the
