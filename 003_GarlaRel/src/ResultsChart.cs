@@ -159,9 +159,9 @@ public partial class ResultsChart : ObservableObject
             AxisPosition = AxisPosition.Far
         };
 
-        // Axes and AxesY list only the left and bottom axes.
+        // The right axis is listed among the Y axes, so series whose AxisYKey is "Right" have it.
         Axes = [AxisLeft, AxisBottom];
-        AxesY = [AxisLeft];
+        AxesY = [AxisLeft, AxisRight];
         AxesX = [AxisBottom];
     }
 }

@@ -321,6 +321,7 @@ public class SyvaRaTests
         Assert.Equal("AB", ExtensionsExcel.GetExcelColumnNameIndexOf(28));
         Assert.Equal(2, 1.250m.GetDecimalCount());
         Assert.Equal(TypeToolMeasure.Magnetic.Name, TypeToolMeasure.GetType(TypeToolMeasure.Types.Magnetic).ToString());
+        RandomColors.Colors.ForEach(x => x.CountUsing = 0);
         Assert.Equal(RandomColors.Colors.Count, Enumerable.Range(0, RandomColors.Colors.Count).Select(_ => RandomColors.GetNextColor()).Distinct().Count());
         Assert.Equal(Types.dB_mW, TupleUnitMeasure.dB_mW.Item1);
     }
