@@ -19,9 +19,6 @@ namespace Pelviza.Tests;
 /// </summary>
 public class ChartsTests
 {
-    private static string TempFile(string extension) =>
-        Path.Combine(Path.GetTempPath(), "pelviza-tests", $"{Guid.NewGuid()}.{extension}");
-
     /// <summary>
     /// 101 samples from 0 to 100 of level 1, with peaks of 50 at x = 30 and 40 at x = 70.
     /// </summary>
@@ -116,7 +113,7 @@ public class ChartsTests
         window.MouseMove(At(80));
         Assert.Equal(62, marker.Position);
 
-        var path = TempFile("xlsx");
+        var path = TestApp.TempFile("xlsx");
         var save = view.SaveCommand.ExecuteAsync(null);
         TestApp.ChooseFile(path);
         await save;
@@ -161,7 +158,7 @@ public class ChartsTests
         chart.IsVisibleShowCrosshair = true;
         Assert.True(crosshair.ShowCrosshair);
 
-        var path = TempFile("xlsx");
+        var path = TestApp.TempFile("xlsx");
         var save = chart.SaveCommand.ExecuteAsync(null);
         TestApp.ChooseFile(path);
         await save;
@@ -198,7 +195,7 @@ public class ChartsTests
         Assert.False(left.IsVisible);
         Assert.Equal(0, ((CartesianLineSeriesView)cartesianChart.Series[0].View!).Thickness);
 
-        var path = TempFile("xlsx");
+        var path = TestApp.TempFile("xlsx");
         var save = chart.SaveCommand.ExecuteAsync(null);
         TestApp.ChooseFile(path);
         await save;

@@ -12,9 +12,6 @@ namespace Pelviza.Tests;
 /// </summary>
 public class CommonFilesTests
 {
-    private static string TempFile(string extension) =>
-        Path.Combine(Path.GetTempPath(), "pelviza-tests", $"{Guid.NewGuid()}.{extension}");
-
     private static TablePelvizaLfColumnsData NewLfTable() => new()
     {
         ColumnFrequencyLf = new("frequency"),
@@ -58,7 +55,7 @@ public class CommonFilesTests
         file.AddLoad(data);
         data.TableData.Rows.Add("100", "40.5", "30", "20");
         data.TableData.Rows.Add("200", "41", "", "21");
-        var path = TempFile(CommonFileOpdbLf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbLf.Exception);
 
         Assert.True(data.TableData.ExportFile(path));
         data.TableData.Rows.Clear();
@@ -78,7 +75,7 @@ public class CommonFilesTests
         var source = WithTable(NewLfTable());
         new CommonFileOpdbLf(CommonFileOpdbLf.Methods.AVAK).AddSave(source);
         source.TableData.Rows.Add("50", "1", "2", "3");
-        var path = TempFile(CommonFileOpdbLf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbLf.Exception);
         source.TableData.ExportFile(path);
 
         var target = WithTable(NewLfTable());
@@ -120,7 +117,7 @@ public class CommonFilesTests
         save.AddSave(source);
         source.TableData.Rows.Add("100", "-50", "-90");
         source.TableData.Rows.Add("200", "-40", "-80");
-        var path = TempFile(CommonFileOpdbHf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbHf.Exception);
         Assert.True(source.TableData.ExportFile(path));
 
         var target = NewHfTable(Types.dB_mkV);
@@ -160,7 +157,7 @@ public class CommonFilesTests
         table.Rows.Add(cells.Select(x => (object)x.Value).ToArray());
         var dataSet = new DataSet("foreign");
         dataSet.Tables.Add(table);
-        var path = TempFile(extension);
+        var path = TestApp.TempFile(extension);
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         dataSet.WriteXml(path);
         return path;
@@ -189,7 +186,7 @@ public class CommonFilesTests
         await data.TableData.ImportFile(WriteForeignFile("rfstek", ("f", "12,5"), ("Pс+ш", "-61"), ("Pген.", "-10")));
         Assert.Equal(["12.5", "-61", "-10"], Row(data.TableData, 0));
 
-        var path = TempFile("aemp");
+        var path = TestApp.TempFile("aemp");
         Assert.True(data.TableData.ExportFile(path));
         data.TableData.Rows.Clear();
         await data.TableData.ImportFile(path);
@@ -210,7 +207,7 @@ public class CommonFilesTests
         await data.TableData.ImportFile(WriteForeignFile("siaep", ("FHz", "500"), ("Lm", "71"), ("Uс+ш", "46"), ("Uш", "31")));
         Assert.Equal(["500", "71", "46", "31"], Row(data.TableData, 0));
 
-        var path = TempFile("siaep");
+        var path = TestApp.TempFile("siaep");
         Assert.True(data.TableData.ExportFile(path));
         data.TableData.Rows.Clear();
         await data.TableData.ImportFile(path);

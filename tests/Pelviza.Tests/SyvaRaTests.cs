@@ -28,9 +28,6 @@ namespace Pelviza.Tests;
 /// </summary>
 public class SyvaRaTests
 {
-    private static string TempFile(string extension) =>
-        Path.Combine(Path.GetTempPath(), "pelviza-tests", $"{Guid.NewGuid()}.{extension}");
-
     [AvaloniaFact]
     public void ConfigValuesPersistForTheNextInstance()
     {
@@ -216,21 +213,21 @@ public class SyvaRaTests
         table.Columns.Add("X");
         table.Rows.Add("1");
 
-        var png = TempFile("png");
+        var png = TestApp.TempFile("png");
         var savePng = SaveTools.SaveChart(control, table);
         TestApp.ChooseFile(png);
         await savePng;
         using (var image = SkiaSharp.SKBitmap.Decode(png))
             Assert.Equal((40, 30), (image.Width, image.Height));
 
-        var xlsx = TempFile("xlsx");
+        var xlsx = TestApp.TempFile("xlsx");
         var saveXlsx = SaveTools.SaveChart(control, table);
         TestApp.ChooseFile(xlsx);
         await saveXlsx;
         using (var workbook = new XSSFWorkbook(xlsx))
             Assert.Equal("1", workbook.GetSheetAt(0).GetRow(1).GetCell(0).StringCellValue);
 
-        var bmp = TempFile("bmp");
+        var bmp = TestApp.TempFile("bmp");
         var saveBmp = SaveTools.ShowSaveControlDialogWindow(control, "спектр");
         TestApp.ChooseFile(bmp);
         await saveBmp;
@@ -239,20 +236,20 @@ public class SyvaRaTests
         var dockManager = new DockManager { Root = new DockGroup { Name = "root" } };
         dockManager.Root.Items.Add(new DockPane { Name = "pane1", DockWidth = new GridLength(3, GridUnitType.Star) });
         TestApp.Show(dockManager);
-        var layout = TempFile("xml");
+        var layout = TestApp.TempFile("xml");
         SaveTools.SaveDock(dockManager, layout);
         Assert.Contains("3*", File.ReadAllText(layout));
         SaveTools.LoadDock(dockManager, layout);
         File.WriteAllText(layout, "");
         SaveTools.LoadDock(dockManager, layout);
-        SaveTools.LoadDock(dockManager, TempFile("xml"));
+        SaveTools.LoadDock(dockManager, TestApp.TempFile("xml"));
         Assert.Equal("pane1", dockManager.FindItem<DockPane>("pane1").Name);
     }
 
     [AvaloniaFact]
     public async Task FileToolsPickFilesAndOpenStreams()
     {
-        var chosen = TempFile("txt");
+        var chosen = TestApp.TempFile("txt");
         var save = FileTools.ShowSaveDialogWindow("отчёт", FileTools.EXTENSION_FILE_TXT, FileTools.EXTENSION_FILE_EXCEL);
         TestApp.ChooseFile(chosen);
         Assert.Equal(chosen, await save);

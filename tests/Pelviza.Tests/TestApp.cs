@@ -50,6 +50,9 @@ public class TestApp : Application
         base.OnFrameworkInitializationCompleted();
     }
 
+    public static string TempFile(string extension) =>
+        Path.Combine(Path.GetTempPath(), "pelviza-tests", $"{Guid.NewGuid()}.{extension}");
+
     /// <summary>
     /// Shows the control in a window and lays it out.
     /// </summary>
