@@ -113,10 +113,7 @@ public class ChartsTests
         window.MouseMove(At(80));
         Assert.Equal(62, marker.Position);
 
-        var path = TestApp.TempFile("xlsx");
-        var save = view.SaveCommand.ExecuteAsync(null);
-        TestApp.ChooseFile(path);
-        await save;
+        var path = await TestApp.ChooseNewFileFor(view.SaveCommand.ExecuteAsync(null), "xlsx");
         using var workbook = new XSSFWorkbook(path);
         Assert.Equal(102, workbook.GetSheetAt(0).PhysicalNumberOfRows);
     }
@@ -158,10 +155,7 @@ public class ChartsTests
         chart.IsVisibleShowCrosshair = true;
         Assert.True(crosshair.ShowCrosshair);
 
-        var path = TestApp.TempFile("xlsx");
-        var save = chart.SaveCommand.ExecuteAsync(null);
-        TestApp.ChooseFile(path);
-        await save;
+        var path = await TestApp.ChooseNewFileFor(chart.SaveCommand.ExecuteAsync(null), "xlsx");
         using var workbook = new XSSFWorkbook(path);
         var sheet = workbook.GetSheetAt(0);
         Assert.Equal(("Частота", "Уровень"), (sheet.GetRow(0).GetCell(0).StringCellValue, sheet.GetRow(0).GetCell(1).StringCellValue));
@@ -195,10 +189,7 @@ public class ChartsTests
         Assert.False(left.IsVisible);
         Assert.Equal(0, ((CartesianLineSeriesView)cartesianChart.Series[0].View!).Thickness);
 
-        var path = TestApp.TempFile("xlsx");
-        var save = chart.SaveCommand.ExecuteAsync(null);
-        TestApp.ChooseFile(path);
-        await save;
+        var path = await TestApp.ChooseNewFileFor(chart.SaveCommand.ExecuteAsync(null), "xlsx");
         using var workbook = new XSSFWorkbook(path);
         var sheet = workbook.GetSheetAt(0);
         Assert.Equal(Path.GetFileNameWithoutExtension(path)[..31], sheet.SheetName);

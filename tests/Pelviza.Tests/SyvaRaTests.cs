@@ -213,24 +213,15 @@ public class SyvaRaTests
         table.Columns.Add("X");
         table.Rows.Add("1");
 
-        var png = TestApp.TempFile("png");
-        var savePng = SaveTools.SaveChart(control, table);
-        TestApp.ChooseFile(png);
-        await savePng;
+        var png = await TestApp.ChooseNewFileFor(SaveTools.SaveChart(control, table), "png");
         using (var image = SkiaSharp.SKBitmap.Decode(png))
             Assert.Equal((40, 30), (image.Width, image.Height));
 
-        var xlsx = TestApp.TempFile("xlsx");
-        var saveXlsx = SaveTools.SaveChart(control, table);
-        TestApp.ChooseFile(xlsx);
-        await saveXlsx;
+        var xlsx = await TestApp.ChooseNewFileFor(SaveTools.SaveChart(control, table), "xlsx");
         using (var workbook = new XSSFWorkbook(xlsx))
             Assert.Equal("1", workbook.GetSheetAt(0).GetRow(1).GetCell(0).StringCellValue);
 
-        var bmp = TestApp.TempFile("bmp");
-        var saveBmp = SaveTools.ShowSaveControlDialogWindow(control, "спектр");
-        TestApp.ChooseFile(bmp);
-        await saveBmp;
+        var bmp = await TestApp.ChooseNewFileFor(SaveTools.ShowSaveControlDialogWindow(control, "спектр"), "bmp");
         Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(bmp), 0, 2));
 
         var dockManager = new DockManager { Root = new DockGroup { Name = "root" } };

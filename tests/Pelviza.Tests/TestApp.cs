@@ -92,6 +92,18 @@ public class TestApp : Application
     }
 
     /// <summary>
+    /// Picks a new file of the extension in the picker that the started work opened, and waits
+    /// for that work; returns the file's path.
+    /// </summary>
+    public static async Task<string> ChooseNewFileFor(Task picking, string extension)
+    {
+        var path = TempFile(extension);
+        ChooseFile(path);
+        await picking;
+        return path;
+    }
+
+    /// <summary>
     /// In the open file picker, goes to the file's folder and picks the file (an existing one, or
     /// a new name when saving).
     /// </summary>
