@@ -34,7 +34,33 @@ public class ConfigParser
         this.path = path;
         this.settings = settings;
         parser.Parser.Configuration.SkipInvalidLines = settings.MultiLineValues.HasFlag(MultiLineValues.AllowValuelessKeys);
-        data = File.Exists(path) ? parser.ReadFile(path, Encoding.UTF8) : new IniData();
+        data = File.Exists(path) ? Read() : new IniData();
+    }
+
+    /// <summary>
+    /// With MultiLineValues.Simple an indented line under a key continues its value; ini-parser
+    /// reads the other lines.
+    /// </summary>
+    private IniData Read()
+    {
+        var lines = new List<string>();
+        var further = new List<(string Section, string Key, string Line)>();
+        string section = null, key = null;
+        foreach (var line in File.ReadAllLines(path, Encoding.UTF8))
+        {
+            var text = line.Trim();
+            if (key != null && text.Length > 0 && char.IsWhiteSpace(line[0]) && settings.MultiLineValues.HasFlag(MultiLineValues.Simple))
+            {
+                further.Add((section, key, text));
+                continue;
+            }
+            if (text.StartsWith('[')) section = text.Trim('[', ']');
+            key = section != null && !text.StartsWith(';') && text.Contains('=') ? text[..text.IndexOf('=')].Trim() : null;
+            lines.Add(line);
+        }
+        var read = parser.Parser.Parse(string.Join("\n", lines));
+        foreach (var (sectionName, keyName, text) in further) read[sectionName][keyName] += "\n" + text;
+        return read;
     }
 
     public bool SetValue(string sectionName, string keyName, bool value) => SetValue(sectionName, keyName, value.ToString(settings.Culture));
@@ -58,5 +84,13 @@ public class ConfigParser
     /// </summary>
     public string[] GetArrayValue(string sectionName, string keyName) => GetValue(sectionName, keyName)?.Split('\n', StringSplitOptions.TrimEntries);
 
-    public void Save() => parser.WriteFile(path, data, Encoding.UTF8);
+    /// <summary>
+    /// Each further line of a value is written indented on its own line below the key.
+    /// </summary>
+    public void Save()
+    {
+        var written = (IniData)data.Clone();
+        foreach (var key in written.Sections.SelectMany(section => section.Keys)) key.Value = key.Value?.Replace("\n", "\n    ");
+        parser.WriteFile(path, written, Encoding.UTF8);
+    }
 }

@@ -36,11 +36,17 @@ public class SyvaRaTests
         config.SetValue("main", "enabled", true);
         config.SetValue("main", "level", 0.5);
         config.SetValue("main", "name", "Спектр");
-        Assert.True(File.Exists(Path.Combine(MainConfig.ConfigsDirectory, "tests", name + ".ini")));
+        config.SetValue("main", "lines", "первая\nвторая\nx=1");
+        var path = Path.Combine(MainConfig.ConfigsDirectory, "tests", name + ".ini");
+        Assert.True(File.Exists(path));
+        File.AppendAllText(path, "[hand]\nlines = a;b\n    y=2\n    c\nnext = 1\n");
 
         var reread = new ConfigFile("tests", name);
         Assert.Equal(["True", "0.5", "Спектр"], new[] { "enabled", "level", "name" }.Select(key => reread.GetValue("main", key)));
         Assert.Null(reread.GetValue("other", "name"));
+        Assert.Equal(["первая", "вторая", "x=1"], reread.GetArrayValue("main", "lines"));
+        Assert.Equal(["a;b", "y=2", "c"], reread.GetArrayValue("hand", "lines"));
+        Assert.Equal("1", reread.GetValue("hand", "next"));
 
         new MainConfig().AddSection("tests").SetValue("key", name);
         Assert.Equal(name, new MainConfig().AddSection("tests").GetValue("key"));
