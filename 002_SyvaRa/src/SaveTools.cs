@@ -6,6 +6,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Controls.Primitives;
+using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform.Storage;
@@ -283,13 +284,15 @@ public static class SaveTools
 
     /// <summary>
     /// Renders the control at its desired size at 96 DPI, one pixel per device-independent unit,
-    /// and returns a SkiaSharp bitmap. The control must be non-null and already measured, or the
-    /// size is zero.
+    /// over its effective background, and returns a SkiaSharp bitmap. The control must be non-null
+    /// and already measured, or the size is zero.
     /// </summary>
     public static SKBitmap ExportControlImageBasic(Control? control)
     {
-        // Kept so the control can be arranged back at this size after rendering.
-        var s = control.DesiredSize;
+        // Kept so the control can be arranged back where it was after rendering.
+        var s = LayoutInformation.GetPreviousArrangeBounds(control) ?? new Rect(control.DesiredSize);
+        var background = control.GetBackground();
+        control.SetBackground(control.GetBackgroundEffective());
         // Arranging at the origin makes the render start at the top-left corner rather than at the
         // control's layout offset.
         control.Arrange(new Rect(control.DesiredSize));
@@ -305,9 +308,9 @@ public static class SaveTools
         var printDpi = new Vector(96, 96);
         var rt = new RenderTargetBitmap(printSize, printDpi);
         rt.Render(control);
-        // Restores the desired size at the origin, not necessarily the rectangle the control had
-        // before.
-        control.Arrange(new Rect(s));
+        control.SetBackground(background);
+        // Restores the rectangle the control had before.
+        control.Arrange(s);
         var ms = new MemoryStream();
         // Avalonia saves as PNG, and SkiaSharp decodes that data back into a bitmap. This round
         // trip is how the pixels cross between the two libraries.

@@ -1,10 +1,12 @@
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
+using Avalonia.Layout;
 using Avalonia.Styling;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
@@ -213,8 +215,9 @@ public class SyvaRaTests
     [AvaloniaFact]
     public async Task SaveToolsWriteImagesWorkbooksAndDockLayouts()
     {
-        var control = new Border { Width = 40, Height = 30, Background = Avalonia.Media.Brushes.Red };
-        TestApp.Show(control);
+        var control = new Panel { Width = 40, Height = 30, Margin = new Thickness(120, 40, 0, 0), HorizontalAlignment = HorizontalAlignment.Left };
+        var window = TestApp.Show(new StackPanel { Children = { control } });
+        var bounds = control.Bounds;
         var table = new DataTable();
         table.Columns.Add("X");
         table.Rows.Add("1");
@@ -222,6 +225,16 @@ public class SyvaRaTests
         var png = await TestApp.ChooseNewFileFor(SaveTools.SaveChart(control, table), "png");
         using (var image = SkiaSharp.SKBitmap.Decode(png))
             Assert.Equal((40, 30), (image.Width, image.Height));
+        Assert.Equal(bounds, control.Bounds);
+        Assert.Null(control.Background);
+
+        var jpg = await TestApp.ChooseNewFileFor(SaveTools.SaveControl(control, "спектр"), "jpg");
+        using (var image = SkiaSharp.SKBitmap.Decode(jpg))
+        {
+            var background = ((Avalonia.Media.ISolidColorBrush)window.Background!).Color;
+            var corner = image.GetPixel(0, 0);
+            Assert.True(Math.Abs(corner.Red - background.R) + Math.Abs(corner.Green - background.G) + Math.Abs(corner.Blue - background.B) < 12, corner.ToString());
+        }
 
         var xlsx = await TestApp.ChooseNewFileFor(SaveTools.SaveChart(control, table), "xlsx");
         using (var workbook = new XSSFWorkbook(xlsx))
@@ -230,17 +243,18 @@ public class SyvaRaTests
         var bmp = await TestApp.ChooseNewFileFor(SaveTools.ShowSaveControlDialogWindow(control, "спектр"), "bmp");
         Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(bmp), 0, 2));
 
-        var dockManager = new DockManager { Root = new DockGroup { Name = "root" } };
+        var dockManager = new DockManager { Name = "dock", Root = new DockGroup { Name = "root" } };
         dockManager.Root.Items.Add(new DockPane { Name = "pane1", DockWidth = new GridLength(3, GridUnitType.Star) });
         TestApp.Show(dockManager);
         var layout = TestApp.TempFile("xml");
         SaveTools.SaveDock(dockManager, layout);
-        Assert.Contains("3*", File.ReadAllText(layout));
+        dockManager.FindItem<DockPane>("pane1").DockWidth = new GridLength(5, GridUnitType.Star);
         SaveTools.LoadDock(dockManager, layout);
+        Assert.Equal(new GridLength(3, GridUnitType.Star), dockManager.FindItem<DockPane>("pane1").DockWidth);
         File.WriteAllText(layout, "");
         SaveTools.LoadDock(dockManager, layout);
         SaveTools.LoadDock(dockManager, TestApp.TempFile("xml"));
-        Assert.Equal("pane1", dockManager.FindItem<DockPane>("pane1").Name);
+        Assert.Equal(new GridLength(3, GridUnitType.Star), dockManager.FindItem<DockPane>("pane1").DockWidth);
     }
 
     [AvaloniaFact]
@@ -318,6 +332,21 @@ public class SyvaRaTests
         RandomColors.Colors.ForEach(x => x.CountUsing = 0);
         Assert.Equal(RandomColors.Colors.Count, Enumerable.Range(0, RandomColors.Colors.Count).Select(_ => RandomColors.GetNextColor()).Distinct().Count());
         Assert.Equal(Types.dB_mW, TupleUnitMeasure.dB_mW.Item1);
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+        try
+        {
+            var frequencies = new DataTable();
+            frequencies.Columns.Add("f", typeof(double));
+            foreach (var f in new[] { 300, 250.5, 0, 100 }) frequencies.Rows.Add(f);
+            ExtensionsDataTable.FilterData(ref frequencies, "f", 250.5);
+            Assert.Equal([100, 250.5], frequencies.Rows.Cast<DataRow>().Select(x => (double)x[0]));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [AvaloniaFact]

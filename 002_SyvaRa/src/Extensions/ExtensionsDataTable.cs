@@ -2,6 +2,7 @@ using NPOI.HSSF.Util;
 using System;
 using System.ComponentModel.Design;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace SyvaRa.Extensions
@@ -149,7 +150,7 @@ namespace SyvaRa.Extensions
         {
             DataView view = dataTable.DefaultView;
             view.Sort = columnName;
-            view.RowFilter = columnName + " <= " + maxFreq.ToString();
+            view.RowFilter = columnName + " <= " + maxFreq.ToString(CultureInfo.InvariantCulture);
             dataTable = view.ToTable();
             view = dataTable.DefaultView;
             view.Sort = columnName;
