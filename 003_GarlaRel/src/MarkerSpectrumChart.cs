@@ -14,19 +14,27 @@ namespace GarlaRel
         bool isVisible = true;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(Title))]
         string value = "";
 
         [ObservableProperty]
         bool isTrackingMaximum = false;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(Title))]
         string name = "";
 
         [ObservableProperty]
         double position;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(Title))]
         string valueX = "";
+
+        /// <summary>
+        /// Shown on the marker line: the name, then the reading when there is one.
+        /// </summary>
+        public string Title => Value == "" ? Name : $"{Name}: {ValueX} {Value}";
 
         [ObservableProperty]
         int selectedIndexUnitFrequency;

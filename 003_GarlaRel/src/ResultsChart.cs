@@ -58,6 +58,32 @@ public partial class ResultsChart : ObservableObject
 
     [ObservableProperty]
     ObservableCollection<SeriesResultsViewModel> _results;
+
+    /// <summary>
+    /// The X axis spans every point of every series, whether a series gets its points before or
+    /// after it is added.
+    /// </summary>
+    partial void OnResultsChanged(ObservableCollection<SeriesResultsViewModel> value)
+    {
+        value.CollectionChanged += (_, e) =>
+        {
+            foreach (SeriesResultsViewModel series in e.NewItems ?? Array.Empty<object>())
+                series.PropertyChanged += (_, args) =>
+                {
+                    if (args.PropertyName == nameof(SeriesResultsViewModel.SeriesResults)) UpdateRangeX();
+                };
+            UpdateRangeX();
+        };
+    }
+
+    private void UpdateRangeX()
+    {
+        var points = Results.SelectMany(x => x.SeriesResults).ToList();
+        if (points.Count == 0) return;
+        AxisBottom.Start = points.Min(x => x.X);
+        AxisBottom.Stop = points.Max(x => x.X);
+    }
+
     [ObservableProperty]
     ObservableCollection<SeriesResultsViewModel> _resultsLeft;
     [ObservableProperty]

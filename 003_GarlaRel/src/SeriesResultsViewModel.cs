@@ -59,5 +59,6 @@ public partial class SeriesResultsViewModel : ObservableObject
         DataAdapter.Clear();
         DataAdapter.AddRange(points);
         SeriesResults = points.Select(point => new PointResult(this, point.X, point.Y)).ToList();
+        OnPropertyChanged(nameof(SeriesResults));
     }
 }

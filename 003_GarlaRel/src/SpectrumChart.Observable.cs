@@ -14,7 +14,7 @@ namespace GarlaRel
     {
         partial void OnNameChanged(string value)
         {
-            series.Name = value;
+            series.SeriesName = value;
         }
 
         /// <summary>

@@ -127,26 +127,34 @@ namespace GarlaRel
         [RelayCommand]
         private void SetCenterSelectedMarker()
         {
-            if (SelectedMarker != null) SelectedMarker.Position = PositionCenter;
+            if (SelectedMarker == null) return;
+            SelectedMarker.Position = PositionCenter;
+            UpdateMarker(SelectedMarker);
         }
 
 
         [RelayCommand]
         private void SetMaximumSelectedMarker()
         {
-            if (SelectedMarker != null) SelectedMarker.Position = PositionMaximum;
+            if (SelectedMarker == null) return;
+            SelectedMarker.Position = PositionMaximum;
+            UpdateMarker(SelectedMarker);
         }
 
         [RelayCommand]
         private void SetMaximumLeftSelectedMarker()
         {
-            if (SelectedMarker != null) SelectedMarker.Position = SelectedMarker.PositionMaximumLeft;
+            if (SelectedMarker == null) return;
+            SelectedMarker.Position = SelectedMarker.PositionMaximumLeft;
+            UpdateMarker(SelectedMarker);
         }
 
         [RelayCommand]
         private void SetMaximumRightSelectedMarker()
         {
-            if (SelectedMarker != null) SelectedMarker.Position = SelectedMarker.PositionMaximumRight;
+            if (SelectedMarker == null) return;
+            SelectedMarker.Position = SelectedMarker.PositionMaximumRight;
+            UpdateMarker(SelectedMarker);
         }
 
         /// <summary>

@@ -20,10 +20,10 @@ namespace Pelviza.Tests;
 public class ChartsTests
 {
     /// <summary>
-    /// 101 samples from 0 to 100 of level 1, with peaks of 50 at x = 30 and 40 at x = 70.
+    /// 101 samples from 0 to 100 of level 1, with peaks of 50 at x = 30, 40 at x = 70 and 20 at x = 85.
     /// </summary>
     private static List<double> Spectrum(int firstPeak = 30) =>
-        Enumerable.Range(0, 101).Select(x => x == firstPeak ? 50.0 : x == 70 ? 40 : 1).ToList();
+        Enumerable.Range(0, 101).Select(x => x == firstPeak ? 50.0 : x == 70 ? 40 : x == 85 ? 20 : 1).ToList();
 
     private static SpectrumChart NewSpectrumChart()
     {
@@ -112,6 +112,10 @@ public class ChartsTests
         window.MouseUp(At(61.8), Avalonia.Input.MouseButton.Left);
         window.MouseMove(At(80));
         Assert.Equal(62, marker.Position);
+        Assert.Equal("1: 62 Гц 1 ", cartesianChart.AxesX[0].ConstantLines.Single().Title);
+        Assert.Equal("Спектр", cartesianChart.Series[0].SeriesName);
+        chart.Name = "Помехи";
+        Assert.Equal("Помехи", cartesianChart.Series[0].SeriesName);
 
         var path = await TestApp.ChooseNewFileFor(view.SaveCommand.ExecuteAsync(null), "xlsx");
         using var workbook = new XSSFWorkbook(path);
@@ -133,6 +137,9 @@ public class ChartsTests
         Assert.Equal(2, chart.Markers.Count);
         TestApp.Press(ButtonOf(chart.SetMaximumSelectedMarkerCommand));
         Assert.Equal(30, chart.SelectedMarker!.Position);
+        TestApp.Press(ButtonOf(chart.SetMaximumRightSelectedMarkerCommand));
+        TestApp.Press(ButtonOf(chart.SetMaximumRightSelectedMarkerCommand));
+        Assert.Equal((85, "20 "), (chart.SelectedMarker.Position, chart.SelectedMarker.Value));
         TestApp.Press(ButtonOf(chart.RemoveSelectedMarkerCommand));
         Assert.Single(chart.Markers);
     }
@@ -169,9 +176,9 @@ public class ChartsTests
         var left = new SeriesResultsViewModel { NameResult = "Сигнал" };
         left.SetPoints([(1, 10), (2, 20)]);
         var right = new SeriesResultsViewModel { NameResult = "Шум", TypeVerticalAxis = TypeVerticalAxis.Right };
-        right.SetPoints([(1, 0.5)]);
         chart.Results.Add(left);
         chart.Results.Add(right);
+        right.SetPoints([(2, 0.5), (3, 0.7)]);
         chart.MarkerLimit = new MarkerSpectrumChart { Name = "Порог", Position = 15 };
         Assert.Equal(("Left", "Right"), (left.AxisYKey, right.AxisYKey));
         Assert.Contains(chart.MarkerLimit, chart.AxisLeft.Markers);
@@ -181,6 +188,9 @@ public class ChartsTests
         var cartesianChart = view.GetVisualDescendants().OfType<CartesianChart>().Single();
         Assert.Equal(2, cartesianChart.Series.Count);
         Assert.Equal(["Left", "Right"], cartesianChart.AxesY.Select(x => x.Key));
+        double ScreenX(double x) => cartesianChart.DiagramPointToScreenPoint(new AxisXCoordinate(cartesianChart.AxesX[0], x),
+            new AxisYCoordinate(cartesianChart.AxesY[0], 15.0))!.Value.X;
+        Assert.All([1.0, 3.0], x => Assert.InRange(ScreenX(x), 0, cartesianChart.Bounds.Width));
         var legend = view.GetVisualDescendants().OfType<LegendResultsChartView>().Single();
         var toggles = legend.GetVisualDescendants().OfType<ToggleButton>().Where(x => x.IsVisible).ToList();
         Assert.Equal(2, toggles.Count);
