@@ -124,37 +124,39 @@ namespace GarlaRel
         private int count = 0;
         private List<(double, double)> buffer = new List<(double, double)>();
 
+        /// <summary>
+        /// Moves the selected marker and updates its reading and peaks at once.
+        /// </summary>
+        private void MoveSelectedMarker(Func<MarkerSpectrumChart, double> position)
+        {
+            if (SelectedMarker == null) return;
+            SelectedMarker.Position = position(SelectedMarker);
+            UpdateMarker(SelectedMarker);
+        }
+
         [RelayCommand]
         private void SetCenterSelectedMarker()
         {
-            if (SelectedMarker == null) return;
-            SelectedMarker.Position = PositionCenter;
-            UpdateMarker(SelectedMarker);
+            MoveSelectedMarker(_ => PositionCenter);
         }
 
 
         [RelayCommand]
         private void SetMaximumSelectedMarker()
         {
-            if (SelectedMarker == null) return;
-            SelectedMarker.Position = PositionMaximum;
-            UpdateMarker(SelectedMarker);
+            MoveSelectedMarker(_ => PositionMaximum);
         }
 
         [RelayCommand]
         private void SetMaximumLeftSelectedMarker()
         {
-            if (SelectedMarker == null) return;
-            SelectedMarker.Position = SelectedMarker.PositionMaximumLeft;
-            UpdateMarker(SelectedMarker);
+            MoveSelectedMarker(marker => marker.PositionMaximumLeft);
         }
 
         [RelayCommand]
         private void SetMaximumRightSelectedMarker()
         {
-            if (SelectedMarker == null) return;
-            SelectedMarker.Position = SelectedMarker.PositionMaximumRight;
-            UpdateMarker(SelectedMarker);
+            MoveSelectedMarker(marker => marker.PositionMaximumRight);
         }
 
         /// <summary>
