@@ -338,8 +338,9 @@ public static class SaveTools
     }
 
     /// <summary>
-    /// Walks up the Parent chain to the first element with a set background, and falls back to
-    /// black at the root. An unset background and an unsupported type both move on to the parent.
+    /// Walks up the Parent chain to the first element with a set, visible background, and falls
+    /// back to black at the root. An unset background, a fully transparent solid colour brush and
+    /// an unsupported type all move on to the parent.
     /// </summary>
     private static IBrush GetBackgroundEffective(this StyledElement? element)
     {
@@ -348,7 +349,8 @@ public static class SaveTools
             return new SolidColorBrush(Colors.Black);
         }
 
-        return element.GetBackground() ?? GetBackgroundEffective(element.Parent);
+        var background = element.GetBackground();
+        return background is null or ISolidColorBrush { Color.A: 0 } ? GetBackgroundEffective(element.Parent) : background;
     }
 
     /// <summary>

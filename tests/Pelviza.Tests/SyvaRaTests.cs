@@ -216,7 +216,7 @@ public class SyvaRaTests
     public async Task SaveToolsWriteImagesWorkbooksAndDockLayouts()
     {
         var control = new Panel { Width = 40, Height = 30, Margin = new Thickness(120, 40, 0, 0), HorizontalAlignment = HorizontalAlignment.Left };
-        var window = TestApp.Show(new StackPanel { Children = { control } });
+        var window = TestApp.Show(new StackPanel { Background = Avalonia.Media.Brushes.Transparent, Children = { control } });
         var bounds = control.Bounds;
         var table = new DataTable();
         table.Columns.Add("X");
