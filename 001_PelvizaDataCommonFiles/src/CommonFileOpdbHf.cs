@@ -233,11 +233,11 @@ namespace PelvizaData.CommonFiles
                 dataSet.Tables.Add(dataTableTransmittingToolsMeasure);
             }
 
-            // Runs before the XML is written, so it fires even if writing then throws.
-            AfterSave();
             // Writes data only, with no schema, so all values are read back as text and parsed on
             // load.
             dataSet.WriteXml(fileStream);//Записываем в файл
+            // Runs only after the XML is written, so a failed write does not count as saved.
+            AfterSave();
             return true;
         }
 

@@ -199,10 +199,9 @@ public class CommonFileOpdbLf
             dataSet.Tables.Add(dataTableToolsMesure);
         }
 
-        // Runs before the XML is written, so a failure while writing happens after the callback
-        // has already fired.
-        AfterSave.Invoke();
         dataSet.WriteXml(fileStream);
+        // Runs only after the XML is written, so a failed write does not count as saved.
+        AfterSave.Invoke();
         return true;
     }
 
