@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Media;
+using Avalonia.Utilities;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Eremex.AvaloniaUI.Charts;
 using System;
@@ -44,7 +45,9 @@ public partial class BarsChart : ObservableObject
 
         if (Avalonia.Application.Current != null)
         {
-            Avalonia.Application.Current.ActualThemeVariantChanged += Current_ActualThemeVariantChanged;
+            // Weak, so the application-wide event does not keep a discarded chart alive.
+            WeakEventHandlerManager.Subscribe<Avalonia.Application, EventArgs, BarsChart>(Avalonia.Application.Current,
+                nameof(Avalonia.Application.ActualThemeVariantChanged), Current_ActualThemeVariantChanged);
         }
 
         Name = "Спектр";

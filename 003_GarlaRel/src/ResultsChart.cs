@@ -45,12 +45,15 @@ public partial class ResultsChart : ObservableObject
     private MarkerSpectrumChart _markerLimit;
 
     /// <summary>
-    /// The marker is added to the left axis only when the first marker is set on a null value.
-    /// Later replacements or clearing never touch AxisLeft.Markers.
+    /// The left axis shows the current marker only: a replaced or cleared marker leaves it.
     /// </summary>
     partial void OnMarkerLimitChanged(MarkerSpectrumChart oldValue, MarkerSpectrumChart newValue)
     {
-        if (oldValue is null && newValue is not null)
+        if (oldValue is not null)
+        {
+            AxisLeft.Markers.Remove(oldValue);
+        }
+        if (newValue is not null)
         {
             AxisLeft.Markers.Add(newValue);
         }

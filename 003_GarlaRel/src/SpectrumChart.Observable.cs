@@ -37,8 +37,10 @@ namespace GarlaRel
                 double axisXStart = AxisX.Start;
                 double axisXStop = AxisX.Stop;
                 double positionCenter = PositionCenter;
-                double axisYStart = AxisY.Start;
-                double axisYStop = AxisY.Stop;
+                // Seeded the way auto-scale fills them below: axisYStart holds the top edge (it
+                // becomes AxisY.Stop) and axisYStop the bottom, so a fixed axis is left as it is.
+                double axisYStart = AxisY.Stop;
+                double axisYStop = AxisY.Start;
                 bool axisYAutoScale = AxisY.IsAutoScale;
                 var countPointsInRange = 0;
                 for (int index = 0; index < value.Count; index++)

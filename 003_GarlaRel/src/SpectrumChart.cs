@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
+using Avalonia.Utilities;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Eremex.AvaloniaUI.Charts;
@@ -45,7 +46,9 @@ namespace GarlaRel
             // only attached when one exists.
             if (Avalonia.Application.Current != null)
             {
-                Avalonia.Application.Current.ActualThemeVariantChanged += Current_ActualThemeVariantChanged;
+                // Weak, so the application-wide event does not keep a discarded chart alive.
+                WeakEventHandlerManager.Subscribe<Avalonia.Application, EventArgs, SpectrumChart>(Avalonia.Application.Current,
+                    nameof(Avalonia.Application.ActualThemeVariantChanged), Current_ActualThemeVariantChanged);
             }
 
             Name = "Спектр";

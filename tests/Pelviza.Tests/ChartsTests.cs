@@ -75,6 +75,11 @@ public class ChartsTests
         var table = chart.GetDataTable();
         Assert.Equal(101, table.Rows.Count);
         Assert.Equal("51", table.Rows[51][0].ToString());
+
+        chart.AxisY.IsAutoScale = false;
+        var axisY = (chart.AxisY.Start, chart.AxisY.Stop);
+        chart.Data = Spectrum(firstPeak: 20);
+        Assert.Equal(axisY, (chart.AxisY.Start, chart.AxisY.Stop));
     }
 
     [Fact]
