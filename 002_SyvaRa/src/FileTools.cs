@@ -14,12 +14,12 @@ public static class FileTools
 
     /// <summary>
     /// Creates the folder and an empty file only when they are missing. An existing file is left
-    /// untouched.
+    /// untouched; a bare file name has no folder to create.
     /// </summary>
     public static void CheckExistsFile(string pathFile)
     {
         var directoryFile = Path.GetDirectoryName(pathFile);
-        if (!Directory.Exists(directoryFile))
+        if (!string.IsNullOrEmpty(directoryFile) && !Directory.Exists(directoryFile))
         {
             Directory.CreateDirectory(directoryFile);
         }
@@ -91,8 +91,8 @@ public static class FileTools
             return null;
         }
 
-        // Turns the picker's URI path into a plain file-system path.
-        string s = new Uri(file.Path.AbsolutePath).LocalPath;
+        // Turns the picker's URI into a plain file-system path.
+        string s = file.Path.LocalPath;
         return s;
     }
 
@@ -116,7 +116,7 @@ public static class FileTools
         {
             var pathFolder = Path.GetDirectoryName(path);
             if (pathFolder == null) return null;
-            if (!Directory.Exists(pathFolder))
+            if (pathFolder != "" && !Directory.Exists(pathFolder))
             {
                 Directory.CreateDirectory(pathFolder);
             }
@@ -206,7 +206,7 @@ public static class FileTools
         string[] paths = new string[file.Count];
         for (int t = 0; t < file.Count; t++)
         {
-            paths[t] = new Uri(file[t].Path.AbsolutePath).LocalPath;
+            paths[t] = file[t].Path.LocalPath;
         }
 
         return paths;

@@ -117,36 +117,37 @@ public static class SaveTools
         }
 
         // Turns the picker's URI into a local file-system path with escaped characters decoded.
-        var path = new Uri(file.Path.AbsolutePath).LocalPath;
-        var fi = Path.GetExtension(path);
+        var path = file.Path.LocalPath;
+        // Lower-cased, so ".PNG" matches the same branch as ".png".
+        var fi = Path.GetExtension(path).ToLowerInvariant();
         // The file is created before the format is decided, so a name matching no branch below
         // ends up as an empty file.
         await using var fs = new FileStream(path, FileMode.Create);
-        // Extension matching is an ordinal, case-sensitive substring test, so ".PNG" matches none
-        // of the branches.
         if (!fi.Contains("xlsx"))
         {
-            var bitm = SaveTools.ExportControlImageBasic(control);
+            using var bitm = SaveTools.ExportControlImageBasic(control);
+            using var image = SKImage.FromBitmap(bitm);
             SKData? data = null;
             if (fi.Contains("png"))
             {
-                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Png, quality);
+                data = image.Encode(SKEncodedImageFormat.Png, quality);
             }
             else if (fi.Contains("jpg") || fi.Contains("jpeg"))
             {
-                data = SKImage.FromBitmap(bitm).Encode(SKEncodedImageFormat.Jpeg, quality);
+                data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
             }
             else if (fi.Contains("bmp"))
             {
-                data = Encode(bitm, SKEncodedImageFormat.Bmp, quality);
+                data = Encode(image, SKEncodedImageFormat.Bmp, quality);
             }
             else if (fi.Contains("gif"))
             {
-                data = Encode(bitm, SKEncodedImageFormat.Gif, quality);
+                data = Encode(image, SKEncodedImageFormat.Gif, quality);
             }
 
             // The null-conditional covers the case where no branch matched.
             data?.SaveTo(fs);
+            data?.Dispose();
         }
         else
         {
@@ -192,36 +193,39 @@ public static class SaveTools
             return;
         }
 
-        var path = new Uri(file.Path.AbsolutePath).LocalPath;
-        var fi = Path.GetExtension(path);
-        var bit = ExportControlImageBasic(control);
+        var path = file.Path.LocalPath;
+        var fi = Path.GetExtension(path).ToLowerInvariant();
+        using var bit = ExportControlImageBasic(control);
+        using var image = SKImage.FromBitmap(bit);
         await using (var fs = new FileStream(path, FileMode.Create))
         {
             SKData? data = null;
             if (fi.Contains("png"))
             {
-                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Png, quality);
+                data = image.Encode(SKEncodedImageFormat.Png, quality);
             }
             else if (fi.Contains("jpg") || fi.Contains("jpeg"))
             {
-                data = SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Jpeg, quality);
+                data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
             }
             else if (fi.Contains("bmp"))
             {
-                data = Encode(bit, SKEncodedImageFormat.Bmp, quality);
+                data = Encode(image, SKEncodedImageFormat.Bmp, quality);
             }
             else if (fi.Contains("gif"))
             {
-                data = Encode(bit, SKEncodedImageFormat.Gif, quality);
+                data = Encode(image, SKEncodedImageFormat.Gif, quality);
             }
 
             data?.SaveTo(fs);
+            data?.Dispose();
         }
     }
 
     /// <summary>
-    /// Does nothing for a null control. The format is found by searching the whole returned path
-    /// for ".png", ".jpg"/".jpeg", ".bmp" and ".gif", in that order, with the first hit winning.
+    /// Does nothing for a null control. The format is found by searching the whole returned path,
+    /// in any letter case, for ".png", ".jpg"/".jpeg", ".bmp" and ".gif", in that order, with the
+    /// first hit winning.
     /// </summary>
     public static async Task ShowSaveControlDialogWindow(Control? control, string nameFile,
         int quality = 500)
@@ -243,29 +247,35 @@ public static class SaveTools
                 Title = "Сохранение",
                 SuggestedFileName = nameFile
             });
-            var result = file is null ? null : new Uri(file.Path.AbsolutePath).LocalPath;
+            var result = file is null ? null : file.Path.LocalPath;
             if (result is not null)
             {
-                var bit = ExportControlImageBasic(control);
+                using var bit = ExportControlImageBasic(control);
+                using var image = SKImage.FromBitmap(bit);
 
                 await using var fs = new FileStream(result, FileMode.Create);
 
-                if (result.Contains(".png"))
+                var lower = result.ToLowerInvariant();
+                SKData? data = null;
+                if (lower.Contains(".png"))
                 {
-                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Png, quality).SaveTo(fs);
+                    data = image.Encode(SKEncodedImageFormat.Png, quality);
                 }
-                else if (result.Contains(".jpg") || result.Contains(".jpeg"))
+                else if (lower.Contains(".jpg") || lower.Contains(".jpeg"))
                 {
-                    SKImage.FromBitmap(bit).Encode(SKEncodedImageFormat.Jpeg, quality).SaveTo(fs);
+                    data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
                 }
-                else if (result.Contains(".bmp"))
+                else if (lower.Contains(".bmp"))
                 {
-                    Encode(bit, SKEncodedImageFormat.Bmp, quality).SaveTo(fs);
+                    data = Encode(image, SKEncodedImageFormat.Bmp, quality);
                 }
-                else if (result.Contains(".gif"))
+                else if (lower.Contains(".gif"))
                 {
-                    Encode(bit, SKEncodedImageFormat.Gif, quality).SaveTo(fs);
+                    data = Encode(image, SKEncodedImageFormat.Gif, quality);
                 }
+
+                data?.SaveTo(fs);
+                data?.Dispose();
             }
         }
     }
@@ -273,12 +283,12 @@ public static class SaveTools
     /// <summary>
     /// SkiaSharp encodes PNG and JPEG only; BMP and GIF are encoded by ImageSharp from the PNG.
     /// </summary>
-    private static SKData Encode(SKBitmap bitmap, SKEncodedImageFormat format, int quality)
+    private static SKData Encode(SKImage image, SKEncodedImageFormat format, int quality)
     {
-        using var png = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, quality);
-        using var image = SixLabors.ImageSharp.Image.Load(png.ToArray());
+        using var png = image.Encode(SKEncodedImageFormat.Png, quality);
+        using var decoded = SixLabors.ImageSharp.Image.Load(png.ToArray());
         using var stream = new MemoryStream();
-        image.Save(stream, format == SKEncodedImageFormat.Gif ? new GifEncoder() : new BmpEncoder());
+        decoded.Save(stream, format == SKEncodedImageFormat.Gif ? new GifEncoder() : new BmpEncoder());
         return SKData.CreateCopy(stream.ToArray());
     }
 
@@ -306,16 +316,18 @@ public static class SaveTools
 
         var printSize = new PixelSize(w, h);
         var printDpi = new Vector(96, 96);
-        var rt = new RenderTargetBitmap(printSize, printDpi);
+        using var rt = new RenderTargetBitmap(printSize, printDpi);
         rt.Render(control);
         control.SetBackground(background);
         // Restores the rectangle the control had before.
         control.Arrange(s);
-        var ms = new MemoryStream();
+        using var ms = new MemoryStream();
         // Avalonia saves as PNG, and SkiaSharp decodes that data back into a bitmap. This round
-        // trip is how the pixels cross between the two libraries.
+        // trip is how the pixels cross between the two libraries; the bitmap is a copy, so the
+        // decoded image is released here.
         rt.Save(ms);
-        var bit = SKBitmap.FromImage(SKImage.FromEncodedData(ms.ToArray()));
+        using var image = SKImage.FromEncodedData(ms.ToArray());
+        var bit = SKBitmap.FromImage(image);
         return bit;
     }
 

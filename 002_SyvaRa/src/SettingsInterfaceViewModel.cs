@@ -132,8 +132,7 @@ namespace SyvaRa
             SelectedFont = DefaultFont;
             SelectedTheme = TypeThemeVariant.Default;
             IsContrastText = true;
-            // Reset turns compact editors on, while a freshly constructed model leaves them off.
-            IsSmallEditors = true;
+            IsSmallEditors = false;
         }
 
         /// <summary>

@@ -242,6 +242,8 @@ public class SyvaRaTests
 
         var bmp = await TestApp.ChooseNewFileFor(SaveTools.ShowSaveControlDialogWindow(control, "спектр"), "bmp");
         Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(bmp), 0, 2));
+        var gif = await TestApp.ChooseNewFileFor(SaveTools.SaveChart(control, table), "gif");
+        Assert.Equal("GIF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(gif), 0, 3));
 
         var dockManager = new DockManager { Name = "dock", Root = new DockGroup { Name = "root" } };
         dockManager.Root.Items.Add(new DockPane { Name = "pane1", DockWidth = new GridLength(3, GridUnitType.Star) });

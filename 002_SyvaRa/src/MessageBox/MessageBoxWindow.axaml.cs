@@ -86,7 +86,7 @@ namespace SyvaRa.MessageBox;
     Buttons          = buttonsMessageBox,
     PanelWidth       = width,
     PanelHeight      = height,
-    CanResize        = false
+    CanResize        = canReSize
    });
 
    if (panel.Parent is ContentControl parent) {
