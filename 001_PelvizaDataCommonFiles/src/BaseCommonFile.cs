@@ -13,7 +13,7 @@ namespace PelvizaData.CommonFiles
         /// Holds the file key used to register import and export. Subclasses set it in their
         /// constructors.
         /// </summary>
-        public string Exception { get; protected set; } = "";
+        public string Extension { get; protected set; } = "";
 
         /// <summary>
         /// Загрузка данных из файла

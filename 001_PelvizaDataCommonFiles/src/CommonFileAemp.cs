@@ -16,7 +16,7 @@ namespace PelvizaData.CommonFiles
         /// </summary>
         public CommonFileAemp()
         {
-            Exception = "aemp";
+            Extension = "aemp";
         }
     }
 }

@@ -48,7 +48,7 @@ namespace PelvizaData.CommonFiles
     /// </summary>
     public class CommonFileOpdbHf
     {
-        public const string Exception = "opdbhf";
+        public const string Extension = "opdbhf";
 
         #region Названия колонок таблицы бланка файла opdbhf
         public readonly Methods TypeMethod;//Тип метода
@@ -391,7 +391,7 @@ namespace PelvizaData.CommonFiles
             if (TableData.TableData == null) return;
             // Inserted at index 0 so this format comes first among the grid's import options. Each
             // call inserts it again, so the same format can appear more than once.
-            TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Exception, LoadFile, TypeGroupImport.Pelviza_Hf));//Возможность импорта из файла
+            TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Extension, LoadFile, TypeGroupImport.Pelviza_Hf));//Возможность импорта из файла
         }
 
         public void AddSave(TablePelvizaHfColumnsData tableData)
@@ -400,7 +400,7 @@ namespace PelvizaData.CommonFiles
             if (TableData.TableData == null) return;
             // Inserted at index 0 so this format comes first among the grid's export options. Each
             // call inserts it again, so the same format can appear more than once.
-            TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Exception, SaveFile));//Возможность экспорта в файл
+            TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Extension, SaveFile));//Возможность экспорта в файл
         }
 
         private TablePelvizaHfColumnsData TableData;

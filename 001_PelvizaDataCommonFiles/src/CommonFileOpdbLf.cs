@@ -31,7 +31,7 @@ public class CommonFileOpdbLf
     /// Used as the file extension key when registering import and export handlers, so both
     /// directions must share this value.
     /// </summary>
-    public const string Exception = "opdblf";
+    public const string Extension = "opdblf";
     public enum Methods { AEP, LF_PEMIN, AVAK }
     /// <summary>
     /// Fixed at construction; it is written into every saved file and compared against the method
@@ -317,14 +317,14 @@ public class CommonFileOpdbLf
         if (TableData.TableData is null) { return; }
         // Inserted at index 0 so this handler comes before any handler registered earlier for the
         // same table.
-        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Exception, LoadFile, TypeGroupImport.Pelviza_Lf));
+        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Extension, LoadFile, TypeGroupImport.Pelviza_Lf));
     }
 
     public void AddSave(TablePelvizaLfColumnsData tableData)
     {
         TableData = tableData;
         if (TableData.TableData is null) { return; }
-        TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Exception, SaveFile));
+        TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Extension, SaveFile));
     }
     #endregion === === === === === Регистрация === === === === ===
 }

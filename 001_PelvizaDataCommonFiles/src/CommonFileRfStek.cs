@@ -42,7 +42,7 @@ public class CommonFileRfstek : BaseCommonFile
 
     public CommonFileRfstek() : base()
     {
-        Exception = DataSetName;
+        Extension = DataSetName;
     }
 
     protected override DataTable? LoadFile(FileStream fileStream)
@@ -282,7 +282,7 @@ public class CommonFileRfstek : BaseCommonFile
     {
         TableData = tableData;
         if (TableData.TableData is null) { return; }
-        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Exception, LoadFile, TypeGroupImport.Pelviza_Hf));
+        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Extension, LoadFile, TypeGroupImport.Pelviza_Hf));
     }
 
     public void AddSave(TablePelvizaHfColumnsData tableData)
@@ -291,6 +291,6 @@ public class CommonFileRfstek : BaseCommonFile
         if (TableData.TableData is null) { return; }
         // Appended instead of inserted at the front, so this exporter is placed after any
         // exporters added before it.
-        TableData.TableData.ExtensionsExport.Add(new ExtensionExport(Exception, SaveFile));
+        TableData.TableData.ExtensionsExport.Add(new ExtensionExport(Extension, SaveFile));
     }
 }

@@ -37,7 +37,7 @@ public class CommonFileSiAep : BaseCommonFile
     
     public CommonFileSiAep() : base()
     {
-        Exception = DataSetName;
+        Extension = DataSetName;
     }
 
     protected override DataTable? LoadFile(FileStream fileStream)
@@ -188,13 +188,13 @@ public class CommonFileSiAep : BaseCommonFile
         TableData = tableData;
         if (TableData.TableData is null) { return; }
         // Inserted at index 0 so this importer comes before those already in the list.
-        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Exception, LoadFile, TypeGroupImport.Pelviza_Lf));
+        TableData.TableData.ExtensionsImport.Insert(0, new ExtensionImport(Extension, LoadFile, TypeGroupImport.Pelviza_Lf));
     }
 
     public void AddSave(TablePelvizaLfColumnsData tableData)
     {
         TableData = tableData;
         if (TableData.TableData is null) { return; }
-        TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Exception, SaveFile));
+        TableData.TableData.ExtensionsExport.Insert(0, new ExtensionExport(Extension, SaveFile));
     }
 }

@@ -55,7 +55,7 @@ public class CommonFilesTests
         file.AddLoad(data);
         data.TableData.Rows.Add("100", "40.5", "30", "20");
         data.TableData.Rows.Add("200", "41", "", "21");
-        var path = TestApp.TempFile(CommonFileOpdbLf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbLf.Extension);
 
         Assert.True(data.TableData.ExportFile(path));
         data.TableData.Rows.Clear();
@@ -75,7 +75,7 @@ public class CommonFilesTests
         var source = WithTable(NewLfTable());
         new CommonFileOpdbLf(CommonFileOpdbLf.Methods.AVAK).AddSave(source);
         source.TableData.Rows.Add("50", "1", "2", "3");
-        var path = TestApp.TempFile(CommonFileOpdbLf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbLf.Extension);
         source.TableData.ExportFile(path);
 
         var target = WithTable(NewLfTable());
@@ -117,7 +117,7 @@ public class CommonFilesTests
         save.AddSave(source);
         source.TableData.Rows.Add("100", "-50", "-90");
         source.TableData.Rows.Add("200", "-40", "-80");
-        var path = TestApp.TempFile(CommonFileOpdbHf.Exception);
+        var path = TestApp.TempFile(CommonFileOpdbHf.Extension);
         Assert.True(source.TableData.ExportFile(path));
 
         var target = NewHfTable(Types.dB_mkV);
