@@ -27,20 +27,17 @@ namespace GarlaRel
             {
                 buffer.Clear();
                 double x = 0;
-                // Despite the names, "minimum" is seeded with the smallest value and raised to the
-                // largest in-band value, and "maximum" is lowered to the smallest; so minimum ends
-                // as the band top, maximum as the band bottom.
-                double minimum = value.Min();
-                double maximum = value.Max();
+                // The band's top is seeded with the smallest value and raised to the largest in-band
+                // value, its bottom seeded with the largest and lowered to the smallest.
+                double maximum = value.Min();
+                double minimum = value.Max();
                 double offsetX = OffsetX;
                 double period = Period;
                 double axisXStart = AxisX.Start;
                 double axisXStop = AxisX.Stop;
-                double positionCenter = PositionCenter;
-                // Seeded the way auto-scale fills them below: axisYStart holds the top edge (it
-                // becomes AxisY.Stop) and axisYStop the bottom, so a fixed axis is left as it is.
-                double axisYStart = AxisY.Stop;
-                double axisYStop = AxisY.Start;
+                double positionMaximum = PositionCenter;
+                double axisYStop = AxisY.Stop;
+                double axisYStart = AxisY.Start;
                 bool axisYAutoScale = AxisY.IsAutoScale;
                 var countPointsInRange = 0;
                 for (int index = 0; index < value.Count; index++)
@@ -50,44 +47,44 @@ namespace GarlaRel
                     if (x >= axisXStart && x <= axisXStop)
                     {
                         countPointsInRange++;
-                        if (minimum < value[index])
-                        {
-                            minimum = value[index];
-                            // Records the X of the highest in-band sample; it later becomes
-                            // PositionMaximum.
-                            positionCenter = offsetX + index * period;//Center
-                        }
-                        if (maximum > value[index])
+                        if (maximum < value[index])
                         {
                             maximum = value[index];
+                            // Records the X of the highest in-band sample; it later becomes
+                            // PositionMaximum.
+                            positionMaximum = offsetX + index * period;
+                        }
+                        if (minimum > value[index])
+                        {
+                            minimum = value[index];
                         }
                     }
                 }
                 if (axisYAutoScale)
                 {
-                    double length = minimum - maximum;
+                    double length = maximum - minimum;
                     // Adds 10% of the band range as margin on each side. Example: band 0..10 gives
                     // axis -1..11.
-                    axisYStart = minimum + length * 0.1;
-                    axisYStop = maximum - length * 0.1;
+                    axisYStop = maximum + length * 0.1;
+                    axisYStart = minimum - length * 0.1;
                 }
                 // The adapter is detached while axes and markers change and reattached after being
                 // refilled.
                 series.DataAdapter = null;
-                double length1 = axisYStart - axisYStop;
+                double lengthAxisY = axisYStop - axisYStart;
                 // The axis is only moved when an edge is off by more than 20% of the new range, so
                 // small changes don't make the scale jitter.
-                if (System.Math.Abs(AxisY.Stop - axisYStart) > length1 * 0.2)
+                if (System.Math.Abs(AxisY.Stop - axisYStop) > lengthAxisY * 0.2)
                 {
-                    AxisY.Stop = axisYStart;
+                    AxisY.Stop = axisYStop;
                 }
-                if (System.Math.Abs(AxisY.Start - axisYStop) > length1 * 0.2)
+                if (System.Math.Abs(AxisY.Start - axisYStart) > lengthAxisY * 0.2)
                 {
-                    AxisY.Start = axisYStop;
+                    AxisY.Start = axisYStart;
                 }
                 // Markers are updated after PositionMaximum and PositionCenter are set, so
                 // tracking markers see the new peak.
-                PositionMaximum = positionCenter;
+                PositionMaximum = positionMaximum;
                 PositionCenter = AxisX.Start + (AxisX.Stop - AxisX.Start) / 2;
                 UpdateMarkers();
                 sortedNumericDataAdapter.Clear();
