@@ -52,8 +52,6 @@ public static class FileTools
             return null;
         }
 
-        fileName = fileName.ToString();
-
         // One filter per extension, given without a dot. For example, "csv" gives "CSV - данные
         // (*.csv)" with pattern "*.csv".
         FilePickerFileType[] types = new FilePickerFileType[extensionFile.Length];
@@ -92,8 +90,7 @@ public static class FileTools
         }
 
         // Turns the picker's URI into a plain file-system path.
-        string s = file.Path.LocalPath;
-        return s;
+        return file.Path.LocalPath;
     }
 
     /// <summary>

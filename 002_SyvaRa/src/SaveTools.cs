@@ -306,12 +306,10 @@ public static class SaveTools
         // Arranging at the origin makes the render start at the top-left corner rather than at the
         // control's layout offset.
         control.Arrange(new Rect(control.DesiredSize));
-        var cw = control.Bounds.Width;
-        var ch = control.Bounds.Height;
-        var w = (int)cw;
+        var w = (int)control.Bounds.Width;
         // The casts truncate. For example, a desired size of 300.7 x 200.2 gives a 300 x 200
         // bitmap.
-        var h = (int)ch;
+        var h = (int)control.Bounds.Height;
 
 
         var printSize = new PixelSize(w, h);
@@ -327,8 +325,7 @@ public static class SaveTools
         // decoded image is released here.
         rt.Save(ms);
         using var image = SKImage.FromEncodedData(ms.ToArray());
-        var bit = SKBitmap.FromImage(image);
-        return bit;
+        return SKBitmap.FromImage(image);
     }
 
     /// <summary>

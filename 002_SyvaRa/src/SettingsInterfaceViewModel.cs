@@ -248,7 +248,7 @@ namespace SyvaRa
                 Application.Current.Resources["DefaultFontFamily"] = value?.FontFamily ?? this.DefaultFont.FontFamily;
                 if (value != null)
                 {
-                    config?.SetValue(keyFont, value.Name.ToString());
+                    config?.SetValue(keyFont, value.Name);
                 }
             }
         }

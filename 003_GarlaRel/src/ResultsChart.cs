@@ -147,9 +147,9 @@ public partial class ResultsChart : ObservableObject
                 var excelName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
                 var xSSFWorkbook = SaveToExcel.WriteToExcel(collectionResults.ToList(), false, excelName);
                 // FileMode.Create overwrites an existing file at the chosen path.
-                using var FileStream = new FileStream(file.Path.LocalPath, FileMode.Create, FileAccess.Write);
-                xSSFWorkbook!.Write(FileStream);
-                xSSFWorkbook!.Close();
+                using var fileStream = new FileStream(file.Path.LocalPath, FileMode.Create, FileAccess.Write);
+                xSSFWorkbook.Write(fileStream);
+                xSSFWorkbook.Close();
 
             }
         }

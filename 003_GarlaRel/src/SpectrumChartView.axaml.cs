@@ -63,9 +63,9 @@ public partial class SpectrumChartView : UserControl
                 if (markerMoved != null)
                 {
                     var point = e.GetCurrentPoint(cartesianChart);
-                    var temp = cartesianChart.ScreenPointToDiagramPoint(point.Position);
+                    var diagramPoint = cartesianChart.ScreenPointToDiagramPoint(point.Position);
                     // Pointer positions outside the plot area leave the marker where it is.
-                    if (temp.InsideViewport)
+                    if (diagramPoint.InsideViewport)
                     {
                         try
                         {
@@ -73,7 +73,7 @@ public partial class SpectrumChartView : UserControl
                             // clamped to the Data range, then turned back into an axis value. For
                             // example, OffsetX 100, Period 10 and x 137 give 3.7, which rounds to
                             // 4, so the marker lands at 140.
-                            var pointMove = (int)Math.Round(((double)temp.AxesX.First().Value - spectrumChart.OffsetX)
+                            var pointMove = (int)Math.Round(((double)diagramPoint.AxesX.First().Value - spectrumChart.OffsetX)
                                 / spectrumChart.Period);
                             if (pointMove < 0) pointMove = 0;
                             else if (pointMove >= spectrumChart.Data.Count) pointMove = spectrumChart.Data.Count - 1;
@@ -109,10 +109,8 @@ public partial class SpectrumChartView : UserControl
             {
                 try
                 {
-                    var pointert = e.GetCurrentPoint(cartesianChart);
-                    var pointX = pointert.Position.X;
-                    var pointY = pointert.Position.Y;
-                    var line = GetLineUnderMouse(cartesianChart, spectrumChart, pointert);
+                    var pointer = e.GetCurrentPoint(cartesianChart);
+                    var line = GetLineUnderMouse(cartesianChart, spectrumChart, pointer);
                     if (line != null)
                     {
                         markerMoved = line;
@@ -133,15 +131,14 @@ public partial class SpectrumChartView : UserControl
     ///</summary>
     ///<param name="cartesianChart">Cхема отображения данных диаграммы</param>
     ///<param name="spectrumChart">Cхема данных диаграммы</param>
-    /// <param name="pointert">Данные о положении курсора</param>
-    private MarkerSpectrumChart GetLineUnderMouse(CartesianChart cartesianChart, SpectrumChart spectrumChart, PointerPoint pointert)
+    /// <param name="pointer">Данные о положении курсора</param>
+    private MarkerSpectrumChart GetLineUnderMouse(CartesianChart cartesianChart, SpectrumChart spectrumChart, PointerPoint pointer)
     {
-        var chartPoint = (double)cartesianChart.ScreenPointToDiagramPoint(pointert.Position).AxesX.First().Value;
+        var chartPoint = (double)cartesianChart.ScreenPointToDiagramPoint(pointer.Position).AxesX.First().Value;
 
-        double limitation = 0;
         // The hit tolerance is 1% of the X axis span, so an axis from 0 to 1000 accepts within 10
         // units. The first matching marker wins, and markers with AllowMoved off are skipped.
-        limitation = (spectrumChart.AxisX.Stop - spectrumChart.AxisX.Start) * 0.01;
+        double limitation = (spectrumChart.AxisX.Stop - spectrumChart.AxisX.Start) * 0.01;
         foreach (MarkerSpectrumChart marker in spectrumChart.Markers)
         {
             if (Math.Abs(marker.Position - chartPoint) < limitation && marker.AllowMoved)
