@@ -15,7 +15,7 @@ using Xunit;
 namespace Pelviza.Tests;
 
 /// <summary>
-/// J16–J19: the charts of GarlaRel.
+/// The charts of GarlaRel.
 /// </summary>
 public class ChartsTests
 {

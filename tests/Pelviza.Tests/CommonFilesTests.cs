@@ -8,7 +8,7 @@ using Types = SyvaRa.UnitMeasure.Types;
 namespace Pelviza.Tests;
 
 /// <summary>
-/// J1–J4: the file formats registered on a table, run by the table's import and export.
+/// The file formats registered on a table, run by the table's import and export.
 /// </summary>
 public class CommonFilesTests
 {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Pelviza.Tests;
 
 /// <summary>
-/// J5: the dialogs, answered by pressing their own buttons.
+/// The dialogs, answered by pressing their own buttons.
 /// </summary>
 public class MessageBoxTests
 {

@@ -26,7 +26,7 @@ using Types = SyvaRa.UnitMeasure.Types;
 namespace Pelviza.Tests;
 
 /// <summary>
-/// J6–J15: the SyvaRa part.
+/// The SyvaRa part.
 /// </summary>
 public class SyvaRaTests
 {
