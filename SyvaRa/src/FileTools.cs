@@ -99,7 +99,7 @@ public static class FileTools
     /// </summary>
     public static async Task<FileStream?> OpenFileAsync(FileMode fileMode,string? fileName,params string[] extensionFile)
     {
-        var filePath = await ShowOpenFileDialogWindow("", extensionFile.ToArray());
+        var filePath = await ShowOpenFileDialogWindow("", extensionFile);
         if (filePath == null) return null;
 
         return OpenFileStream(filePath, fileMode);
