@@ -120,9 +120,9 @@ public partial class ResultsChart : ObservableObject
         // is null and Save does nothing.
         IStorageProvider? storageProvider = Dispatcher.UIThread.Invoke(() =>
         {
-            if (Application.Current!.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime mainWindow)
+            if (Application.Current!.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
             {
-                return mainWindow.MainWindow!.StorageProvider;
+                return desktop.MainWindow!.StorageProvider;
             }
             else
             {

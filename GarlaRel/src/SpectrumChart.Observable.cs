@@ -87,14 +87,14 @@ namespace GarlaRel
                 PositionMaximum = positionMaximum;
                 PositionCenter = AxisX.Start + (AxisX.Stop - AxisX.Start) / 2;
                 UpdateMarkers();
-                sortedNumericDataAdapter.Clear();
-                sortedNumericDataAdapter.AddRange(buffer);
-                series.DataAdapter = sortedNumericDataAdapter;
+                scatterDataAdapter.Clear();
+                scatterDataAdapter.AddRange(buffer);
+                series.DataAdapter = scatterDataAdapter;
                 TextCountPoints = $"Всего {Data.Count} точек\nВ полосе {countPointsInRange} точек";
             }
             else
             {
-                sortedNumericDataAdapter.Clear();
+                scatterDataAdapter.Clear();
             }
         }
 

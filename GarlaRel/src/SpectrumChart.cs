@@ -30,12 +30,12 @@ namespace GarlaRel
             AxisX = new SettingsAxis();
             AxisY = new SettingsAxis();
 
-            sortedNumericDataAdapter = new ScatterDataAdapter();
+            scatterDataAdapter = new ScatterDataAdapter();
             Data = new List<double>();
 
             series = new CartesianSeries();
             series.View = lineSeriesView;
-            series.DataAdapter = sortedNumericDataAdapter;
+            series.DataAdapter = scatterDataAdapter;
 
             Color = RandomColors.GetNextColor();
 
@@ -99,7 +99,7 @@ namespace GarlaRel
 
         private CartesianLineSeriesView lineSeriesView =
             new CartesianLineSeriesView();
-        private ScatterDataAdapter sortedNumericDataAdapter = new ScatterDataAdapter();
+        private ScatterDataAdapter scatterDataAdapter = new ScatterDataAdapter();
 
         [ObservableProperty]
         private string _textCountPoints = "";

@@ -165,9 +165,9 @@ public class CommonFileOpdbLf
             }
             if (TableData.ColumnMicrophone != null)
             {
-                if (TableData.TableData.GetValueCellDouble(TableData.ColumnMicrophone, i, out double microfphone))
+                if (TableData.TableData.GetValueCellDouble(TableData.ColumnMicrophone, i, out double microphone))
                 {
-                    dataTableData.SetTextCellLastRow(DataColumnNameMicrophone, microfphone);
+                    dataTableData.SetTextCellLastRow(DataColumnNameMicrophone, microphone);
                 }
             }
             if (TableData.ColumnSignalNoise != null)
@@ -192,11 +192,11 @@ public class CommonFileOpdbLf
 
         // The settings table is renamed in place, so the table object the callback returns has its
         // TableName changed.
-        var dataTableToolsMesure = GetToolsMeasure(ColumnsNameToolsMeasure);
-        if (dataTableToolsMesure != null)
+        var dataTableToolsMeasure = GetToolsMeasure(ColumnsNameToolsMeasure);
+        if (dataTableToolsMeasure != null)
         {
-            dataTableToolsMesure.TableName = ToolsMeasureTableName;
-            dataSet.Tables.Add(dataTableToolsMesure);
+            dataTableToolsMeasure.TableName = ToolsMeasureTableName;
+            dataSet.Tables.Add(dataTableToolsMeasure);
         }
 
         dataSet.WriteXml(fileStream);
@@ -272,9 +272,9 @@ public class CommonFileOpdbLf
             }
             if (TableData.ColumnMicrophone != null)
             {
-                if (Tools.ValueToDouble(dataTableData.GetTextCell(DataColumnNameMicrophone, i), out double microfphone))
+                if (Tools.ValueToDouble(dataTableData.GetTextCell(DataColumnNameMicrophone, i), out double microphone))
                 {
-                    dataTableReturn.SetTextCellLastRow(TableData.ColumnMicrophone.Tag, microfphone);
+                    dataTableReturn.SetTextCellLastRow(TableData.ColumnMicrophone.Tag, microphone);
                 }
             }
             if (TableData.ColumnSignalNoise != null)
@@ -295,11 +295,11 @@ public class CommonFileOpdbLf
 
         // The settings prompt comes after all rows are converted; declining it still returns the
         // data.
-        if (dataSet.Tables[ToolsMeasureTableName] is DataTable dataTableToolsMesure && SetToolsMeasure != null)
+        if (dataSet.Tables[ToolsMeasureTableName] is DataTable dataTableToolsMeasure && SetToolsMeasure != null)
         {
             if (await BaseMessages.ShowQuestionImportSettingsToolsMeasureAsync())
             {
-                await SetToolsMeasure(ColumnsNameToolsMeasure, dataTableToolsMesure);
+                await SetToolsMeasure(ColumnsNameToolsMeasure, dataTableToolsMeasure);
             }
         }
 

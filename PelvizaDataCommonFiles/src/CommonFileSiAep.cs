@@ -107,9 +107,9 @@ public class CommonFileSiAep : BaseCommonFile
             }
             if (TableData.ColumnMicrophone != null)
             {
-                if (Tools.ValueToDouble(dataTableSource.GetTextCell(columnNameMicrophone, i), out  double microfphone))
+                if (Tools.ValueToDouble(dataTableSource.GetTextCell(columnNameMicrophone, i), out  double microphone))
                 {
-                    dataTableReturn.SetTextCellLastRow(TableData.ColumnMicrophone.Tag, microfphone);
+                    dataTableReturn.SetTextCellLastRow(TableData.ColumnMicrophone.Tag, microphone);
                 }
             }
             if (TableData.ColumnSignalNoise != null)
@@ -157,9 +157,9 @@ public class CommonFileSiAep : BaseCommonFile
             }
             if (TableData.ColumnMicrophone != null)
             {
-                if (TableData.TableData.GetValueCellDouble(TableData.ColumnMicrophone, i, out double microfphone))
+                if (TableData.TableData.GetValueCellDouble(TableData.ColumnMicrophone, i, out double microphone))
                 {
-                    dataTableData.SetTextCellLastRow(DataColumnNameMicrophone, microfphone);
+                    dataTableData.SetTextCellLastRow(DataColumnNameMicrophone, microphone);
                 }
             }
             if (TableData.ColumnSignalNoise != null)

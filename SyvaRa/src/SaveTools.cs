@@ -119,28 +119,28 @@ public static class SaveTools
         // Turns the picker's URI into a local file-system path with escaped characters decoded.
         var path = file.Path.LocalPath;
         // Lower-cased, so ".PNG" matches the same branch as ".png".
-        var fi = Path.GetExtension(path).ToLowerInvariant();
+        var extension = Path.GetExtension(path).ToLowerInvariant();
         // The file is created before the format is decided, so a name matching no branch below
         // ends up as an empty file.
         await using var fs = new FileStream(path, FileMode.Create);
-        if (!fi.Contains("xlsx"))
+        if (!extension.Contains("xlsx"))
         {
             using var bitm = SaveTools.ExportControlImageBasic(control);
             using var image = SKImage.FromBitmap(bitm);
             SKData? data = null;
-            if (fi.Contains("png"))
+            if (extension.Contains("png"))
             {
                 data = image.Encode(SKEncodedImageFormat.Png, quality);
             }
-            else if (fi.Contains("jpg") || fi.Contains("jpeg"))
+            else if (extension.Contains("jpg") || extension.Contains("jpeg"))
             {
                 data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
             }
-            else if (fi.Contains("bmp"))
+            else if (extension.Contains("bmp"))
             {
                 data = Encode(image, SKEncodedImageFormat.Bmp, quality);
             }
-            else if (fi.Contains("gif"))
+            else if (extension.Contains("gif"))
             {
                 data = Encode(image, SKEncodedImageFormat.Gif, quality);
             }
@@ -194,25 +194,25 @@ public static class SaveTools
         }
 
         var path = file.Path.LocalPath;
-        var fi = Path.GetExtension(path).ToLowerInvariant();
+        var extension = Path.GetExtension(path).ToLowerInvariant();
         using var bit = ExportControlImageBasic(control);
         using var image = SKImage.FromBitmap(bit);
         await using (var fs = new FileStream(path, FileMode.Create))
         {
             SKData? data = null;
-            if (fi.Contains("png"))
+            if (extension.Contains("png"))
             {
                 data = image.Encode(SKEncodedImageFormat.Png, quality);
             }
-            else if (fi.Contains("jpg") || fi.Contains("jpeg"))
+            else if (extension.Contains("jpg") || extension.Contains("jpeg"))
             {
                 data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
             }
-            else if (fi.Contains("bmp"))
+            else if (extension.Contains("bmp"))
             {
                 data = Encode(image, SKEncodedImageFormat.Bmp, quality);
             }
-            else if (fi.Contains("gif"))
+            else if (extension.Contains("gif"))
             {
                 data = Encode(image, SKEncodedImageFormat.Gif, quality);
             }
@@ -300,7 +300,7 @@ public static class SaveTools
     public static SKBitmap ExportControlImageBasic(Control? control)
     {
         // Kept so the control can be arranged back where it was after rendering.
-        var s = LayoutInformation.GetPreviousArrangeBounds(control) ?? new Rect(control.DesiredSize);
+        var previousBounds = LayoutInformation.GetPreviousArrangeBounds(control) ?? new Rect(control.DesiredSize);
         var background = control.GetBackground();
         control.SetBackground(control.GetBackgroundEffective());
         // Arranging at the origin makes the render start at the top-left corner rather than at the
@@ -318,7 +318,7 @@ public static class SaveTools
         rt.Render(control);
         control.SetBackground(background);
         // Restores the rectangle the control had before.
-        control.Arrange(s);
+        control.Arrange(previousBounds);
         using var ms = new MemoryStream();
         // Avalonia saves as PNG, and SkiaSharp decodes that data back into a bitmap. This round
         // trip is how the pixels cross between the two libraries; the bitmap is a copy, so the

@@ -211,12 +211,12 @@ namespace SyvaRa
                 SelectedFont = DefaultFont;
             }
 
-            var doubleFontSize = config?.GetValue(keyFontSize);
+            var strFontSize = config?.GetValue(keyFontSize);
             // Parsing uses the current culture, the same culture ToString uses when the size is
             // saved.
-            if (double.TryParse(doubleFontSize, out double s))
+            if (double.TryParse(strFontSize, out double fontSize))
             {
-                this.SelectedFontSize = s;
+                this.SelectedFontSize = fontSize;
             }
             else
             {
